@@ -1,0 +1,8 @@
+namespace DSP
+{
+    class DummyMock
+    {
+    }
+
+    
+}
