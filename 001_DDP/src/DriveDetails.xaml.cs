@@ -1,5 +1,5 @@
 using CLI;
-using DDMsg;
+using static DDP.DDMsg;
 using MagRes;
 using Microsoft.Expression.Shapes;
 using Newtonsoft.Json;
@@ -22,7 +22,7 @@ namespace DDP
     /// <summary>
     /// DriveDetails.xaml의 상호 작용 논리
     /// </summary>
-    public partial class DriveDetails : MagUserControlBase
+    public partial class DriveDetails : MagUserControlBase, IMagCommon
     {
         UIMPW uimWrapper = UIMPW.Instance;
         UIMPW.UIMPW_DeviceAndFeatInfo m_driveList;
@@ -118,7 +118,7 @@ namespace DDP
             {
                 btnUpdate.Content = ResourceManager.GetString("IDS_DOWNLOAD");
                 oneDrive.FirmwareAlert = ResourceManager.GetString("IDS_PSSD_SW_INSTALL_GUIDE");
-                if (LocaleManager.GetLocale() == eLocale.LOCALE_ENGLISH)
+                if (LocaleManager.GetLocale() == eLocale.English)
                 {
                     txtFirmwareAlert.LetterSpacing = -50;
                 }
@@ -407,7 +407,7 @@ namespace DDP
 
                 Dispatcher.Invoke(DispatcherPriority.Render, new Action(() =>
                 {
-                    new MagPopup(this, MagPopup.LayoutType.DEFAULT_CENTER_NORMAL)
+                    new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                     {
                         PopupTitle = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN"),
                         PopupMessage = ResourceManager.GetString("IDS_FAILED_TO_INITIALIZE")
@@ -542,9 +542,8 @@ namespace DDP
                     {
                         volume.TotalSizeWidth = availableWidth * ((double)volume.TotalSizeBytes / totalDiskCapacity);
                         if (volume.TotalSizeWidth < MINIMUM_VOLUME_WIDTH) volume.TotalSizeWidth = MINIMUM_VOLUME_WIDTH;
-                        volume.UsedSizeWidth = volume.TotalSizeWidth * ((double)volume.UsedSizeBytes / volume.TotalSizeBytes);
-
                         volume.TotalSizeWidth = TOTAL_VOLUME_WIDTH;
+                        volume.UsedSizeWidth = volume.TotalSizeWidth * ((double)volume.UsedSizeBytes / volume.TotalSizeBytes);
                     }
                     var dummyList = new ObservableCollection<VolumeInfo>() { volumes[0] };
                     lbVolume.ItemsSource = dummyList;
@@ -710,7 +709,7 @@ namespace DDP
                 DriveInfo one = (e.OriginalSource as Button).DataContext as DriveInfo;
                 if (one != null && one.FirmwareAlert == ResourceManager.GetString("IDS_PSSD_SW_INSTALL_GUIDE"))
                 {
-                    System.Diagnostics.Process.Start(new ProcessStartInfo("https://www.vendor.example/ssd/"));
+                    System.Diagnostics.Process.Start(new ProcessStartInfo("https://www.vendor.example/ssd/") { UseShellExecute = true });
                 }
                 else
                 {

@@ -75,12 +75,11 @@ namespace DDP
                     // added.
                     info.VolumeTotalSizeBytes = (ulong)random.Next(250) * 1024 * 1024 * 1024;
                     info.InterfaceType = (random.Next(10) % 2) == 1
-                                ? eInterfaceType.eInterfaceType_NVME
-                                : eInterfaceType.eInterfaceType_SATA;
-                    // The local MB holds 1024³ bytes and GB holds 1024². So D: and E: are 500 ×
-                    // 1024² bytes each, and F: is 240 × 1024³ bytes.
-                    ulong MB = (1024 * 1024) * (ulong)(1024);
-                    ulong GB = MB / 1024;
+                                ? eInterfaceType.eInterface_NVMe
+                                : eInterfaceType.eInterface_SATA;
+                    // D: and E: are 500 GB (1024³ bytes each) and F: is 240 MB (1024² bytes).
+                    ulong MB = (1024 * 1024);
+                    ulong GB = MB * 1024;
                     if (random.Next(2) % 2 == 0)
                     {
                         // Adding to the existing list raises no notification, but the drive is not
@@ -106,9 +105,8 @@ namespace DDP
                             FreeSizeBytes = 120 * MB,
                             FileSystem = "NTFS",
                         });
-                        // Reset and then summed so the drive total equals its volumes: 1000 ×
-                        // 1024² plus 240 × 1024³ is 246,760 × 1024² bytes, which shows as "240"
-                        // plus IDS_GB after truncation.
+                        // Reset and then summed so the drive total equals its volumes: 1000 GB
+                        // plus 240 MB, which shows as "1000" plus IDS_GB after truncation.
                         info.VolumeTotalSizeBytes = 0;
                         foreach (VolumeInfo volumes in info.VolumeInfoList)
                         {

@@ -145,7 +145,7 @@ namespace DDP
                 fileStream.Close();
 
                 // The success popup appears only after the file has been flushed and closed.
-                MagRes.MagPopup magPopup = new MagRes.MagPopup(this, MagRes.MagPopup.LayoutType.LayoutTypeOneButton);
+                MagRes.MagPopup magPopup = new MagRes.MagPopup(this, MagRes.MagPopup.LayoutType.OneTextOneButton);
                 magPopup.PopupTitle = MagRes.ResourceManager.GetString("IDS_SAVE");
                 magPopup.PopupMessage = MagRes.ResourceManager.GetString("IDS_SAVE_SUCCESS");
                 magPopup.ShowPopup();

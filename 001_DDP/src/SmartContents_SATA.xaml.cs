@@ -113,7 +113,7 @@ namespace DDP
             set
             {
                 _byte = value;
-                this.NotifyPropertyChanged("Byte");
+                this.NotifyPropertyChanged("BYTE");
             }
         }
     }
@@ -281,7 +281,7 @@ namespace DDP
                 sw.Flush();
                 sw.Close();
                 fs.Close();
-                MagPopup popup = new MagPopup(this, MagPopup.LayoutType.MESSAGE_TYPE_1)
+                MagPopup popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                 {
                     PopupTitle = ResourceManager.GetString("IDS_SAVE"),
                     PopupMessage = ResourceManager.GetString("IDS_SAVE_SUCCESS")
