@@ -1,4 +1,4 @@
-using CLI.UIMPW;
+using static CLI.UIMPW;
 using MagRes;
 using MagRes.Themes;
 using System;
@@ -601,19 +601,7 @@ namespace HELPP
             if (System.Windows.Markup.XamlReader.Load(new MemoryStream(_encoder.GetBytes(xaml))) is UIElement uiElement)
             {
                 layoutContents.Children.Add(uiElement);
-                
-                int i = 0;
-                while (true)
-                {
-                    if (!(LogicalTreeHelper.FindLogicalNode(layoutContents, $"HyperText{i}") is MagHelpText target))
-                    {
-                        break;
-                    }
-
-                    target.Navigate += MagHelpText_Navigate;
-
-                    i++;
-                }
+                HookHyperTexts();
 
                 if (element.PageKey == gdpr.GDPRPageKey() && element.IsUpdatable)
                 {
@@ -625,6 +613,22 @@ namespace HELPP
                 {
                     svContents.LayoutUpdated += svContents_LayoutUpdated;
                 }
+            }
+        }
+
+        private void HookHyperTexts()
+        {
+            int i = 0;
+            while (true)
+            {
+                if (!(LogicalTreeHelper.FindLogicalNode(layoutContents, $"HyperText{i}") is MagHelpText target))
+                {
+                    break;
+                }
+
+                target.Navigate += MagHelpText_Navigate;
+
+                i++;
             }
         }
 
@@ -866,7 +870,7 @@ namespace HELPP
             {
                 if(item.LinkAddr.ToLower().StartsWith("https://") || item.LinkAddr.ToLower().StartsWith("http://"))
                 {
-                    Process.Start(new ProcessStartInfo(item.LinkAddr));
+                    Process.Start(new ProcessStartInfo(item.LinkAddr) { UseShellExecute = true });
                     return;
                 }
 
@@ -989,6 +993,7 @@ namespace HELPP
                 if (System.Windows.Markup.XamlReader.Load(new MemoryStream(_encoder.GetBytes(xaml))) is UIElement uiElement)
                 {
                     layoutContents.Children.Add(uiElement);
+                    HookHyperTexts();
                 }
 
 

@@ -33,6 +33,11 @@ namespace MagMain
             MagUserControlBase.Host = this;
 
             AddPage("IDS_DRIVE_DETAILS", "DriveDetails", new DDP.DriveDetails());
+            AddPage("IDS_HELP_TITLE", "Help", new HELPP.Help()).Content = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Children = { new TextBlock { Text = ResourceManager.GetString("IDS_HELP_TITLE") }, helpBadge },
+            };
 
             uim.UIM_NotiBlockStartCallbackEvent += (featId, silent, message) =>
                 Relay(page => page.BlockingOperationStartedNotice((uint)featId));
@@ -40,10 +45,10 @@ namespace MagMain
                 Relay(page => page.BlockingOperationCompletedNotice((uint)featId));
         }
 
-        private void AddPage(string titleId, string feature, MagUserControlBase page)
+        private RadioButton AddPage(string titleId, string feature, MagUserControlBase page)
         {
             pages.Add(new KeyValuePair<string, MagUserControlBase>(feature, page));
-            AddMenu(titleId, page);
+            return AddMenu(titleId, page);
         }
 
         private RadioButton AddMenu(string titleId, MagUserControlBase page)
