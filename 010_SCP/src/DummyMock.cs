@@ -1,4 +1,3 @@
-using QuanoLio.UIMPW.Core;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading.Tasks;

@@ -70,7 +70,7 @@ namespace SCP
 							Item = ResourceManager.GetString("IDS_ATA_STD"),
 							Value = jToken2["ATA_STD"].ToString()
 						});
-						string text3 = string.Format("{0,16:X}", ulong.Parse(jToken2["WWID"].ToString()));
+						string text3 = string.Format("{0:X16}", ulong.Parse(jToken2["WWID"].ToString()));
 						text3 = text3.Insert(1, "-");
 						text3 = text3.Insert(8, "-");
 						inf.Details.Add(new Detail
@@ -1286,7 +1286,7 @@ namespace SCP
 			{
 				num2 = (double)bytes / 1024.0;
 			}
-			return $"{Math.Round(num2, MidpointRounding.AwayFromZero):0.##}{array[num]}";
+			return $"{Math.Round(num2, 2, MidpointRounding.AwayFromZero):0.##}{array[num]}";
 		}
 
 		private static ulong GetBytesAsMB(ulong val)

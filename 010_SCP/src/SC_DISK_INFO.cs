@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 namespace SCP
 {
-    using static UIMPW.RemoteScriptSender;
-
     public class SC_DISK_INFO
     {
         public class DISK_VOLUME_INFO

@@ -122,7 +122,7 @@ namespace SCP
             public byte[] MANU { get; set; }
             public byte[] DEVICE_DESC { get; set; }
             public byte[] DEVICE_TYPE { get; set; }
-            public string BUS_TYPE { get; set; }
+            public byte[] BUS_TYPE { get; set; }
             public byte[] HW_ID { get; set; }
         }
 

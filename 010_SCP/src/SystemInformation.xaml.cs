@@ -12,7 +12,7 @@ using MagRes;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SCMsg;
+using static SCP.SCMsg;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,7 +23,7 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using static CLI.UIMPW;
 using static MagRes.NotiMsg_SysNotice;
-using static SCMsg.SCFeatMsg;
+using static SCP.SCMsg.SCFeatMsg;
 
 namespace SCP
 {
@@ -42,7 +42,7 @@ namespace SCP
         /// Last drive list from DriveListScanNotice; the dispatched lambda reads it back to build
         /// the combo box entries.
         /// </summary>
-        private UIMPW_DeviceAndFeatInfo m_Drivelist = null;
+        private UIMPW_DeviceAndFeatInfo m_Drivelist;
         /// <summary>
         /// At most one icon tooltip exists at a time: MouseEnter replaces it and MouseLeave hides
         /// it and clears it.
@@ -130,13 +130,13 @@ namespace SCP
             // popup; nothing else on the screen changes.
             if(string.IsNullOrEmpty(message))
             {
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", eBlockingCompletionType.BCT_Default);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", eBlockingCompletionType.eBlockingCompletionType_Unknown);
                 MagLogger.LOG_ERR("SystemInformation", "System Information feature is not loaded correctly.");
                 // Dispatcher.Invoke runs the popup on the UI thread, whichever thread delivered
                 // the callback.
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
                 {
-                    new MagPopup(this, MagPopup.LayoutType.Message)
+                    new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                     {
                         PopupTitle = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN"),
                         PopupMessage = ResourceManager.GetString("IDS_FAILED_TO_INITIALIZE")
@@ -429,7 +429,7 @@ namespace SCP
             try
             {
                 System.Diagnostics.Process.Start(
-                    new System.Diagnostics.ProcessStartInfo(val)
+                    new System.Diagnostics.ProcessStartInfo(val) { UseShellExecute = true }
                     );
             }
             catch
@@ -590,7 +590,7 @@ namespace SCP
         {
             // Only system notices are handled; the list is cleared at once, but it is refilled
             // later inside the Background-priority dispatch.
-            if (msgType == UIMPW.eUIMW_NOTICE.eUIMW_NOTICE_SYSTEMNOTICE)
+            if (msgType == UIMPW.eUIMW_NOTICE.eUIM_NOTICE_SYSTEM_NOTICE)
             {
                 cbIssuesList.Clear();
                 NotiMsg_SysNotice noticeSys = JsonConvert.DeserializeObject<NotiMsg_SysNotice>(msgDetail);
