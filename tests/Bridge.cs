@@ -42,12 +42,20 @@ namespace Tests
         /// </summary>
         internal static List<string> Request(string guid, string json, Func<string, bool> done, int timeoutMs = 20000)
         {
+            return Request(guid, () => UIMPW.Instance.PushMessageP2F(guid, json), done, timeoutMs);
+        }
+
+        /// <summary>
+        /// Runs send, which sends through UIMPW, and returns the replies as Request above does.
+        /// </summary>
+        internal static List<string> Request(string guid, Action send, Func<string, bool> done, int timeoutMs = 20000)
+        {
             Listen(guid);
             lock (s_lock)
             {
                 s_replies[guid].Clear();
             }
-            UIMPW.Instance.PushMessageP2F(guid, json);
+            send();
 
             DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             lock (s_lock)

@@ -4,7 +4,7 @@
  */
 using System;
 using System.Windows.Controls;
-using SEMsg;
+using static SEP.SEMsg;
 
 namespace SEP
 {

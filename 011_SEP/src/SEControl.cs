@@ -5,7 +5,7 @@
  */
 using CLI;
 using Newtonsoft.Json;
-using SEMsg;
+using static SEP.SEMsg;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,7 @@
 using CLI;
 using MagRes;
 using Newtonsoft.Json;
-using SEMsg;
+using static SEP.SEMsg;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -119,13 +119,13 @@ namespace SEP
             {
                 // Completion is reported with the silent type, and the popup goes through a
                 // synchronous Invoke, so this returns only after ShowPopup has been called.
-                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, true, "", UIMPW.eBlockingCompletionType.RESULT_RUNTIME_SILENT);
+                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, true, "", UIMPW.eBlockingCompletionType.eBlockingCompletionType_Unknown);
                 // Failed to initialize
                 MagLogger.LOG_ERR("SecureErase", "Secure Erase feature is not loaded correctly.");
                 this.Dispatcher.Invoke(DispatcherPriority.Render,
                     new Action(() =>
                     {
-                        MagPopup popup = new MagPopup(this, MagPopup.LayoutType.NO_ICON)
+                        MagPopup popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                         {
                             PopupTitle = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN"),
                             PopupMessage = ResourceManager.GetString("IDS_FAILED_TO_INITIALIZE")
@@ -212,7 +212,7 @@ namespace SEP
 
                 // "{Feature} has been completed."
                 var message1 = String.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), String.Format(ResourceManager.GetString("IDS_SE")));
-                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, message1, UIMPW.eBlockingCompletionType.RESULT_USER_INFORMED);
+                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, message1, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Success);
 
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
@@ -229,7 +229,7 @@ namespace SEP
                             this.UpdateProgress(entry.SelUsbProgIndex, entry.UsbProgress);
                             // ShowMessage either shows a toast now or stores a pending one,
                             // depending on whether the drive it resolves is the selected one.
-                            this.ShowMessage((Byte)context.DriveInfoList.IndexOf(entry), eSE_RESULT.eSE_RESULT_COMPLETE);
+                            this.ShowMessage((Byte)entry.PhyDiskNumber, eSE_RESULT.eSE_RESULT_COMPLETE);
                         }
                     }
                 }));
@@ -261,7 +261,7 @@ namespace SEP
                 MagLogger.LOG_INF("SecureErase", "Secure Erase is failed.");
 
                 var message1 = String.Format(ResourceManager.GetString("IDS_POPUP_ERROR"), ResourceManager.GetString("IDS_SE"));
-                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, message1, UIMPW.eBlockingCompletionType.RESULT_USER_INFORMED_ERROR);
+                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, message1, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
@@ -270,11 +270,12 @@ namespace SEP
                     {
                         if (entry.PhyDiskNumber == featMsg.DISK_INDEX)
                         {
+                            entry.IsUsbProgressRunning = false;
                             foreach (KeyValuePair<SEFeatMsg.eSEF2PErr_Type, eSE_RESULT> kvp in seCtrl.ErrMsgMap)
                             {
                                 if (kvp.Key == err)
                                 {
-                                    this.ShowMessage((Byte)context.DriveInfoList.IndexOf(entry), kvp.Value);
+                                    this.ShowMessage((Byte)entry.PhyDiskNumber, kvp.Value);
                                     break;
                                 }
                             }
@@ -427,6 +428,24 @@ namespace SEP
         }
 
         /// <summary>
+        /// Starts making the bootable USB stick from the chosen USB stick for the chosen drive; the
+        /// drive's controls stay locked until the result comes back.
+        /// </summary>
+        private void btnCreateUsb_BootableUSB(object sender, RoutedEventArgs e)
+        {
+            SEContext context = this.DataContext as SEContext;
+            if (context.SelectedDrive == null || context.SelectedUsb == null) return;
+
+            MagLogger.LOG_INF("SecureErase", "Making the bootable USB is started.");
+            uimWrapper.NotifyBlockingOperationStarted(this.FeatureID, false, ResourceManager.GetString("IDS_CREATE_BOOTABLE_USB"));
+
+            context.SelectedDrive.SelUsbProgIndex = context.UsbIndex;
+            context.SelectedDrive.UsbProgress = 0;
+            this.EnableUsbLayoutControls(false);
+            seCtrl.CreateUsbBootableRequest(context);
+        }
+
+        /// <summary>
         /// A negative index, which appears when the list is cleared, is ignored so UsbIndex keeps
         /// its value here.
         /// </summary>
@@ -466,7 +485,7 @@ namespace SEP
         {
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                MagLogger.LOG_INF("SecureErase", "[SE] result=" + res.ToString() + " feature id=" + DriveFeatureID);
+                MagLogger.LOG_INF("SecureErase", "[SE] result=" + res.ToString() + " feature id=" + FeatureID);
                 SEContext contextSelect = this.DataContext as SEContext;
 
                 if (cbDrives.SelectedIndex != 
@@ -480,23 +499,23 @@ namespace SEP
                     isPendingToastToShow = true;
                     pendingToastIndex = contextSelect.DriveInfoList.IndexOf(contextSelect.DriveInfoList.FirstOrDefault(driveInfo => driveInfo.PhyDiskNumber == diskIndex));
                     pendingToastMsg = ResourceManager.GetString(ResourceManager.DicResMsgMap[(int)res]);
-                    pendingToastType = eToastType.eTOASTTYPE_WARNING;
+                    pendingToastType = eToastType.Warning;
                 }
                 else
                 {
-                    MainWindow wnd = App.Current.MainWindow as MainWindow;
+                    Window wnd = Application.Current.MainWindow;
                     // When the drive is on screen, completion is shown as an OK toast with a
                     // leading string, and any other result as a warning toast. DicResMsgMap turns
                     // the result's numeric value into a resource key.
                     if (res == eSE_RESULT.eSE_RESULT_COMPLETE)
                     {
-                        var toast = new MagToast(wnd, $"{ResourceManager.GetString("IDS_FEATURE_UPGRADE")} {ResourceManager.GetString(ResourceManager.DicResMsgMap[(int)res])}", eToastType.eTOASTTYPE_OK);
+                        var toast = new MagToast(wnd, $"{ResourceManager.GetString("IDS_FEATURE_UPGRADE")} {ResourceManager.GetString(ResourceManager.DicResMsgMap[(int)res])}", eToastType.Success);
                         toast.Show();
                     }
                     else
                     {
                         MagLogger.LOG_INF("SecureErase", $"[SE] SEResult : {res.ToString()}");
-                        var toast = new MagToast(wnd, ResourceManager.GetString(ResourceManager.DicResMsgMap[(int)res]), eToastType.eTOASTTYPE_WARNING);
+                        var toast = new MagToast(wnd, ResourceManager.GetString(ResourceManager.DicResMsgMap[(int)res]), eToastType.Warning);
                         toast.Show();
                     }
                 }
@@ -512,7 +531,7 @@ namespace SEP
             layoutCreateUSB.Visibility = Visibility.Visible;
             bgCreateUSB.Visibility = Visibility.Visible;
             layoutNotSupport.Visibility = Visibility.Collapsed;
-            progressUsb.State = eProgressState.DEFAULT;
+            progressUsb.State = eProgressState.Default;
             progressUsb.Progress = 0;
         }
 
