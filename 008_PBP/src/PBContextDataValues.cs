@@ -17,7 +17,7 @@ namespace PBP
 
         private System.Collections.ObjectModel.ObservableCollection<BenchScore> benchHistory = new System.Collections.ObjectModel.ObservableCollection<BenchScore>();
 
-        private ProgressInformation progressInfo = new ProgressInformation() { State = MagRes.eProgressState.Idle };
+        private ProgressInformation progressInfo = new ProgressInformation() { State = MagRes.eProgressState.Default };
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -195,13 +195,13 @@ namespace PBP
         {
             if (string.IsNullOrEmpty(message))
             {
-                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, true, string.Empty, UIMPW.eBlockingCompletionType.NONE);
+                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, true, string.Empty, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Unknown);
                 MagLogger.LOG_ERR(nameof(PerformanceBenchmark), "Performance Benchmark feature is not loaded correctly.");
 
                 // Show error popup
                 this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() =>
                 {
-                    new MagPopup(this, MagPopup.LayoutType.Mandatory)
+                    new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                     {
                         PopupTitle = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN"),
                         PopupMessage = ResourceManager.GetString("IDS_FAILED_TO_INITIALIZE"),
@@ -264,7 +264,7 @@ namespace PBP
                     DriveInfo inBenchDrive = null;
                     foreach (DriveInfo drive in contextValues.DriveInfoList)
                     {
-                        if (drive.ProgressInfo.State == eProgressState.Progress)
+                        if (drive.ProgressInfo.State == eProgressState.Progressing)
                         {
                             inBenchDrive = drive;
                             inBenchDrive.ProgressInfo.Progress = featMsg.PROGRESS;
@@ -293,7 +293,7 @@ namespace PBP
                     DriveInfo inBenchDrive = null;
                     foreach (DriveInfo drive in contextValues.DriveInfoList)
                     {
-                        if (drive.ProgressInfo.State == eProgressState.Progress)
+                        if (drive.ProgressInfo.State == eProgressState.Progressing)
                         {
                             inBenchDrive = drive;
                             inBenchDrive.ProgressInfo.EstimatedTime = TimeSpan.FromSeconds(featMsg.REMAIN_TIME);
@@ -318,7 +318,7 @@ namespace PBP
                 // Received cancel
                 this.PBCanceled();
             }
-            else if (featMsg.RESP_TYPE == PBMsg.PBFeatMsg.ePBF2PResp_Type.ePBF2PResp_NONE)
+            else if (featMsg.RESP_TYPE == PBMsg.PBFeatMsg.ePBF2PResp_Type.ePBF2PResp_ERROR)
             {
                 // Received error
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -340,7 +340,7 @@ namespace PBP
                     DriveInfo inBenchDrive = null;
                     foreach (DriveInfo drive in contextValues.DriveInfoList)
                     {
-                        if (drive.ProgressInfo.State == eProgressState.Progress)
+                        if (drive.ProgressInfo.State == eProgressState.Progressing)
                         {
                             inBenchDrive = drive;
                             break;
@@ -398,7 +398,7 @@ namespace PBP
                     MagLogger.LOG_INF(nameof(PerformanceBenchmark), "Performance Benchmark is completed with errors.");
 
                     string popupMessage = string.Format(ResourceManager.GetString("IDS_POPUP_ERROR"), ResourceManager.GetString("IDS_PB"));
-                    uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.BLOCKING_COMPLETE_FAIL);
+                    uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                     if (this.toast != null && !this.toast.IsClosed)
                     {
@@ -455,7 +455,7 @@ namespace PBP
                 DriveInfo inBenchDrive = null;
                 foreach (DriveInfo drive in contextValues.DriveInfoList)
                 {
-                    if (drive.ProgressInfo.State == eProgressState.Progress)
+                    if (drive.ProgressInfo.State == eProgressState.Progressing)
                     {
                         drive.ProgressInfo.Progress = 0;
                         drive.ProgressInfo.ProgressTime = TimeSpan.Zero;
@@ -487,7 +487,7 @@ namespace PBP
             MagLogger.LOG_INF(nameof(PerformanceBenchmark), "Performance Benchmark is canceled.");
 
             string popupMessage = string.Format(ResourceManager.GetString("IDS_POPUP_CANCEL"), ResourceManager.GetString("IDS_PB"));
-            uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.BLOCKING_COMPLETE_FAIL);
+            uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace PBP
                 DriveInfo inBenchDrive = null;
                 foreach (DriveInfo drive in contextValues.DriveInfoList)
                 {
-                    if (drive.ProgressInfo.State == eProgressState.Progress)
+                    if (drive.ProgressInfo.State == eProgressState.Progressing)
                     {
                         inBenchDrive = drive;
                         break;
@@ -683,7 +683,7 @@ namespace PBP
                 MagLogger.LOG_INF(nameof(PerformanceBenchmark), "Performance Benchmark is completed.");
 
                 string popupMessage = string.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), ResourceManager.GetString("IDS_PB"));
-                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.BLOCKING_COMPLETE_SUCCESS);
+                uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, popupMessage, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Success);
 
                 this.toastMesg = ResourceManager.GetString("IDS_PB_COMPLETED");
 
@@ -743,7 +743,7 @@ namespace PBP
                     DateTime.TryParse(contextValues.SelectedDrive.LatestScore.MeasureTime, out latestTime);
 
                     // same time result will be excluded(because it will be inserted to history list when start PB)
-                    if (DateTime.Compare(latestTime, measureTime) == 0 && contextValues.SelectedDrive.ProgressInfo.State != eProgressState.Progress)
+                    if (DateTime.Compare(latestTime, measureTime) == 0 && contextValues.SelectedDrive.ProgressInfo.State != eProgressState.Progressing)
                     {
                         continue;
                     }
@@ -791,7 +791,7 @@ namespace PBP
 
                 this.progress.State = driveInfo.ProgressInfo.State;
 
-                if (isBlockingOperation || driveInfo.ProgressInfo.State == eProgressState.Restricted || this.isBenchInProgress && driveInfo.ProgressInfo.State != eProgressState.Progress)
+                if (isBlockingOperation || driveInfo.ProgressInfo.State == eProgressState.Restricted || this.isBenchInProgress && driveInfo.ProgressInfo.State != eProgressState.Progressing)
                 {
                     this.btnStart.IsEnabled = false;
                     this.btnExport.IsEnabled = false;
@@ -842,7 +842,7 @@ namespace PBP
                 return;
             }
 
-            driveInfo.ProgressInfo.State = eProgressState.Progress;
+            driveInfo.ProgressInfo.State = eProgressState.Progressing;
             this.progress.State = driveInfo.ProgressInfo.State;
 
             this.progress.SetProgress(driveInfo.ProgressInfo.Progress);
@@ -874,6 +874,37 @@ namespace PBP
             }
 
             this.btnExport.IsEnabled = false;
+        }
+
+        /// <summary>
+        /// Event handler for "Start" button's click event: starts the benchmark of the selected
+        /// drive, or stops the one running
+        /// </summary>
+        /// <param name="sender">Object that the event occurred</param>
+        /// <param name="e">Event data</param>
+        private void btnStart_Click(object sender, RoutedEventArgs e)
+        {
+            PBContextValues contextValues = DataContext as PBContextValues;
+            if (contextValues == null || contextValues.SelectedDrive == null)
+            {
+                return;
+            }
+
+            if (this.isBenchInProgress)
+            {
+                this.btnStart.IsEnabled = false;
+                this.RequestPBStop();
+                return;
+            }
+
+            MagLogger.LOG_INF(nameof(PerformanceBenchmark), "Performance Benchmark is started.");
+            uimWrapper.NotifyBlockingOperationStarted(this.FeatureID, false, ResourceManager.GetString("IDS_PB"));
+
+            this.isBenchInProgress = true;
+            this.RequestPerformBenchMark(contextValues.SelectedDrive.DevIndex);
+            this.SetValueToStartPB(contextValues.DriveIndex);
+            this.btnStart.Content = ResourceManager.GetString("IDS_STOP");
+            this.btnStart.Tag = ResourceManager.GetString("IDS_START");
         }
 
         /// <summary>
@@ -954,7 +985,7 @@ namespace PBP
 
                 MagLogger.LOG_INF(nameof(PerformanceBenchmark), "PerformanceBenchmark export completed");
 
-                new MagPopup(this, MagPopup.LayoutType.Mandatory)
+                new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
                 {
                     PopupTitle = ResourceManager.GetString("IDS_SAVE"),
                     PopupMessage = ResourceManager.GetString("IDS_SAVE_SUCCESS"),

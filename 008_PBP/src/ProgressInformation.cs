@@ -1,6 +1,6 @@
 /*
  * Tracks a drive's progress for binding. The constructor starts it with zero progress, zero times,
- * an empty message and the Idle state.
+ * an empty message and the Default (idle) state.
  */
 namespace PBP
 {
@@ -46,7 +46,7 @@ namespace PBP
             ProgressTime = TimeSpan.FromSeconds(0);
             EstimatedTime = TimeSpan.FromSeconds(0);
             Message = "";
-            State = MagRes.eProgressState.Idle;
+            State = MagRes.eProgressState.Default;
         }
     }
 }

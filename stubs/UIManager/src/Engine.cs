@@ -32,6 +32,7 @@ namespace UIManager
             m_handlers = new Dictionary<string, Action<JObject>>
             {
                 { DDHandler.GUID, request => DDHandler.Handle(this, request) },
+                { PBHandler.GUID, request => PBHandler.Handle(this, request) },
                 { SCHandler.GUID, request => SCHandler.Handle(this, request) },
                 { SEHandler.GUID, request => SEHandler.Handle(this, request) },
             };
