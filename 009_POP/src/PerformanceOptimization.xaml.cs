@@ -152,11 +152,6 @@ namespace POP
 
                 if (featMsg.RESP_TYPE == POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_DISKINFO)
                 {
-                    if (featMsg.DEVICE_INDEX >= viewContentsDataContext.POInfoList.Count)
-                    {
-                        return;
-                    }
-
                     PerformanceOptimizationInfo driveInfo = null;
                     foreach (PerformanceOptimizationInfo pi in viewContentsDataContext.POInfoList)
                     {
@@ -288,11 +283,6 @@ namespace POP
                     // Stop timer.
                     this.progressBar.TimerStop();
                     
-                    if (featMsg.DEVICE_INDEX >= viewContentsDataContext.POInfoList.Count)
-                    {
-                        return;
-                    }
-
                     PerformanceOptimizationInfo driveInfo = null;
                     foreach (PerformanceOptimizationInfo pi in viewContentsDataContext.POInfoList)
                     {
@@ -321,7 +311,7 @@ namespace POP
                     }
                     
                     string blockingMessage = string.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), ResourceManager.GetString("IDS_PO"));
-                    this.uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, blockingMessage, CLI.UIMPW.eBlockingCompletionType.BlockingCompletionType_Success);
+                    this.uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, blockingMessage, CLI.UIMPW.eBlockingCompletionType.eBlockingCompletionType_Success);
                     if (this.toast != null && !this.toast.IsClosed)
                     {
                         this.toast.Close();
@@ -331,7 +321,7 @@ namespace POP
 
                     if (this.IsViewOnDisplay() && driveIndex >= 0 && driveIndex == viewContentsDataContext.DriveIndex)
                     {
-                        this.toast = new MagToastPopup(this, eToastType.SUCCESS);
+                        this.toast = new MagToastPopup(this, eToastType.Success);
                         if (this.toast != null)
                         {
                             this.toast.ShowToast(-1, ResourceManager.GetString("IDS_PO_COMPLETED"));
@@ -342,7 +332,7 @@ namespace POP
                         this.isPendingToastToShow = true;
                         this.pendingToastIndex = driveIndex;
                         this.pendingToastMsg = ResourceManager.GetString("IDS_PO_COMPLETED");
-                        this.pendingToastType = eToastType.SUCCESS;
+                        this.pendingToastType = eToastType.Success;
                     }
                     
                     if (featMsg.ERR_TYPE != 0 && StandardPerformanceOptimization.m_errMsgMap.ContainsKey(featMsg.ERR_TYPE))
@@ -354,17 +344,12 @@ namespace POP
                         driveInfo.ProgressInfo.State = eProgressState.ProgressingWithError;
                     }
                 }
-                else if (featMsg.RESP_TYPE == POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_FAIL)
+                else if (featMsg.RESP_TYPE == POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_ERROR)
                 {
                     MagLogger.LOG_INF("PerformanceOptimization", "Performance Optimization failed.");
 
                     // Stop timer.
                     this.progressBar.TimerStop();
-
-                    if (featMsg.DEVICE_INDEX >= viewContentsDataContext.POInfoList.Count)
-                    {
-                        return;
-                    }
 
                     PerformanceOptimizationInfo driveInfo = null;
                     foreach (PerformanceOptimizationInfo pi in viewContentsDataContext.POInfoList)
@@ -382,14 +367,14 @@ namespace POP
                     }
 
                     // Record progress data.
-                    this.progressBar.State = eProgressState.Failed;
+                    this.progressBar.State = eProgressState.Error;
 
-                    driveInfo.ProgressInfo.State = eProgressState.Failed;
+                    driveInfo.ProgressInfo.State = eProgressState.Error;
                     driveInfo.ProgressInfo.ProgressTime = this.progressBar.ProgressTime;
                     driveInfo.ProgressInfo.Progress = 100;
 
                     string blockingMessage = string.Format(ResourceManager.GetString("IDS_POPUP_ERROR"), ResourceManager.GetString("IDS_PO"));
-                    this.uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, blockingMessage, CLI.UIMPW.eBlockingCompletionType.BlockingCompletionType_Error);
+                    this.uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, blockingMessage, CLI.UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
                     if (this.toast != null && !this.toast.IsClosed)
                     {
                         this.toast.Close();
@@ -409,7 +394,7 @@ namespace POP
 
                     if (this.IsViewOnDisplay() && driveIndex >= 0 && driveIndex == viewContentsDataContext.DriveIndex)
                     {
-                        this.toast = new MagToastPopup(this, eToastType.ERROR);
+                        this.toast = new MagToastPopup(this, eToastType.Error);
                         if (this.toast != null)
                         {
                             this.toast.ShowToast(-1, toastMessage);
@@ -420,16 +405,11 @@ namespace POP
                         this.isPendingToastToShow = true;
                         this.pendingToastIndex = driveIndex;
                         this.pendingToastMsg = toastMessage;
-                        this.pendingToastType = eToastType.ERROR;
+                        this.pendingToastType = eToastType.Error;
                     }
                 }
                 else if (featMsg.RESP_TYPE == POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_PROGRESS)
                 {
-                    if (featMsg.DEVICE_INDEX >= viewContentsDataContext.POInfoList.Count)
-                    {
-                        return;
-                    }
-
                     PerformanceOptimizationInfo driveInfo = null;
                     foreach (PerformanceOptimizationInfo pi in viewContentsDataContext.POInfoList)
                     {
@@ -460,6 +440,12 @@ namespace POP
 
         private void RequestDoneDummy(POContextValues contextValues)
         {
+            POContextValues viewContentsDataContext = this.DataContext as POContextValues;
+            if (viewContentsDataContext != null)
+            {
+                viewContentsDataContext.POInfoList = contextValues.POInfoList;
+                viewContentsDataContext.DriveIndex = contextValues.DriveIndex;
+            }
         }
 
         private void cbDrives_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -507,13 +493,31 @@ namespace POP
             }
         }
 
+        /// <summary>
+        /// Asks whether RAPID mode should be turned on (enable) or off.
+        /// </summary>
+        private bool ShowRAPIDEnablePopup(bool enable)
+        {
+            MagPopup popup = new MagPopup(this, MagPopup.LayoutType.YesNo2);
+            popup.PopupTitle = ResourceManager.GetString("IDS_RAPID_MODE");
+            popup.PopupMessage = ResourceManager.GetString(enable ? "IDS_RAPID_ENABLE_QUESTION" : "IDS_RAPID_DISABLE_QUESTION");
+            popup.ShowPopup();
+            return popup.Result == MagPopup.PopupResult.Yes;
+        }
+
+        private void btnRAPIDUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            this.uimWrapper.NotifyBlockingOperationStarted(this.FeatureID, true, ResourceManager.GetString("IDS_RAPID_MODE_UPDATE"));
+            this.rapid.RAPIDUpdateDisable();
+        }
+
         private void tbTrim_Click(object sender, RoutedEventArgs e)
         {
             if (!MagRes.ResourceManager.UseDummy())
             {
                 if (this.tbTrim.IsChecked == true)
                 {
-                    SetFeatureUsage(eFeatureUsage.PO_DISABLE_TRIM);
+                    SetFeatureUsage(eFeatureUsage.PO_ENABLE_TRIM);
                     this.tbTrim.IsChecked = false;
                     POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_TRIM_REQ_ENABLE_TRIM };
                     string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
@@ -521,7 +525,7 @@ namespace POP
                 }
                 else
                 {
-                    SetFeatureUsage(eFeatureUsage.PO_ENABLE_TRIM);
+                    SetFeatureUsage(eFeatureUsage.PO_DISABLE_TRIM);
                     this.tbTrim.IsChecked = true;
                     POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_TRIM_REQ_DISABLE_TRIM };
                     string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
@@ -572,7 +576,7 @@ namespace POP
             {
                 return;
             }
-            dataContext.SelectedDrive.ProgressInfo.State = eProgressState.Ready;
+            dataContext.SelectedDrive.ProgressInfo.State = eProgressState.Default;
 
             Windows7SPO();
         }
@@ -810,7 +814,7 @@ namespace POP
         
         public void NoticeFromUIM(CLI.UIMPW.eUIMW_NOTICE msgType, string msgDetail)
         {
-            if (msgType == CLI.UIMPW.eUIMW_NOTICE.eUIMW_NOTICE_SysMsg)
+            if (msgType == CLI.UIMPW.eUIMW_NOTICE.eUIM_NOTICE_SYSTEM_NOTICE)
             {
                 this.m_noticeSys.SYS_NOTICE.Clear();
                 var noticeMsg = JsonConvert.DeserializeObject<MagRes.NotiMsg_SysNotice>(msgDetail);

@@ -375,7 +375,7 @@ namespace POP
                 NotifyPropertyChanged("IsPOError");
                 NotifyPropertyChanged("IsPONotSupported");
                 NotifyPropertyChanged("IsWindows8AndAbove");
-                NotifyPropertyChanged("IsPOOthers");
+                NotifyPropertyChanged("IsPOOtherCatagory");
                 NotifyPropertyChanged("IsPOSupported");
             }
         }

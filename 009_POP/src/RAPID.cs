@@ -7,7 +7,7 @@ using System.Xaml;
 using CLI;
 using System.Text;
 using MagRes;
-using POMsg;
+using static POP.POMsg;
 
 using Newtonsoft.Json;
 
@@ -133,7 +133,7 @@ namespace POP
                 PO.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
 
-                    new MagRes.MagPopup(PO, MagRes.MagPopup.LayoutType.TitleWithCloseButton)
+                    new MagRes.MagPopup(PO, MagRes.MagPopup.LayoutType.OneTextOneButton)
                     {
                         PopupTitle = popupTitle,
                         PopupMessage = popupMessage,
@@ -213,7 +213,7 @@ namespace POP
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Enabled;
                         }
-                        else if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        else if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.NotAvailable;
                         }
@@ -236,7 +236,7 @@ namespace POP
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Enabled;
                         }
-                        else if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        else if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.NotAvailable;
                         }
@@ -251,7 +251,7 @@ namespace POP
                 {
                     foreach (PerformanceOptimizationInfo info in context.POInfoList)
                     {
-                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Disabled;
                         }
@@ -266,7 +266,7 @@ namespace POP
                 {
                     foreach (PerformanceOptimizationInfo info in context.POInfoList)
                     {
-                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Disabled;
                         }
@@ -299,7 +299,7 @@ namespace POP
             {
                 if (PO.IsViewOnDisplay())
                 {
-                    MagPopup popup = new MagPopup(PO, MagPopup.LayoutType.TitleWithCloseButton)
+                    MagPopup popup = new MagPopup(PO, MagPopup.LayoutType.OneTextOneButton)
                     {
                         PopupTitle = popupTitle,
                         PopupMessage = warningmsg,
@@ -329,7 +329,7 @@ namespace POP
                  {
                      foreach (PerformanceOptimizationInfo info in context.POInfoList)
                      {
-                         if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                         if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                          {
                              info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Disabled;
                          }
@@ -375,7 +375,7 @@ namespace POP
                     m_rapidEnabled = false;
                     foreach (PerformanceOptimizationInfo info in context.POInfoList)
                     {
-                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Disabled;
                         }
@@ -404,7 +404,7 @@ namespace POP
                     m_rapidEnabled = false;
                     foreach (PerformanceOptimizationInfo info in context.POInfoList)
                     {
-                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupportState.Disabled)
+                        if (info.RAPIDSupport == PerformanceOptimizationInfo.eRAPIDSupport.Supported)
                         {
                             info.RAPIDStatus = PerformanceOptimizationInfo.eRAPIDStatus.Disabled;
                         }
@@ -447,7 +447,7 @@ namespace POP
                 string popupTitle = MagRes.ResourceManager.GetString("IDS_RAPID_MODE_UPDATE");
                 string popupMsg = MagRes.ResourceManager.GetString("IDS_NO_INTERNET_SCENARIO");
 
-                MagPopup popup = new MagPopup(PO, MagPopup.LayoutType.TitleWithCloseButton)
+                MagPopup popup = new MagPopup(PO, MagPopup.LayoutType.OneTextOneButton)
                 {
                     PopupTitle = popupTitle,
                     PopupMessage = popupMsg,
@@ -461,7 +461,7 @@ namespace POP
         static Dictionary<eRAPID_STATUS, string> m_rapidErrorMsgMap = new Dictionary<eRAPID_STATUS, string>()
         {
             {eRAPID_STATUS.eRAPID_STATUS_ENABLED,      "IDS_SAT_STATUS_EN" },
-            {eRAPID_STATUS.eRAPID_STATUS_NOT_YET_ENABLED,  "IDS_SAT_STATUS_NOT_YET_EN " },
+            {eRAPID_STATUS.eRAPID_STATUS_NOT_YET_ENABLED,  "IDS_SAT_STATUS_NOT_YET_EN" },
             {eRAPID_STATUS.eRAPID_STATUS_INSTALLED_NOT_REBOOTED,  "IDS_SAT_STATUS_EDONE_PR" },
             {eRAPID_STATUS.eRAPID_STATUS_UNINSTALLED_NOT_REBOOTED,    "IDS_SAT_STATUS_UDONE_PR" },
             {eRAPID_STATUS.eRAPID_STATUS_INSTALLED_AND_DISABLED,  "IDS_SAT_STATUS_DIS" },

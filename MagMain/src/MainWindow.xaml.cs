@@ -34,6 +34,7 @@ namespace MagMain
 
             AddPage("IDS_DRIVE_DETAILS", "DriveDetails", new DDP.DriveDetails());
             AddPage("IDS_PB", "PerformanceBenchmark", new PBP.PerformanceBenchmark());
+            AddPage("IDS_PO", "PerformanceOptimization", new POP.PerformanceOptimization());
             AddPage("IDS_INFORMATION", "SystemCompatibility", new SCP.SystemInformation());
             AddPage("IDS_SE", "SecureErase", new SEP.SecureErase());
             AddPage("IDS_HELP_TITLE", "Help", new HELPP.Help()).Content = new StackPanel

@@ -33,6 +33,7 @@ namespace UIManager
             {
                 { DDHandler.GUID, request => DDHandler.Handle(this, request) },
                 { PBHandler.GUID, request => PBHandler.Handle(this, request) },
+                { POHandler.GUID, request => POHandler.Handle(this, request) },
                 { SCHandler.GUID, request => SCHandler.Handle(this, request) },
                 { SEHandler.GUID, request => SEHandler.Handle(this, request) },
             };
