@@ -134,7 +134,7 @@ namespace DISP
                 var info = drive.ProgInfo[(int)progIndex];
                 if (info == null) return;
 
-                info.State = eProgressState.Running;
+                info.State = eProgressState.Progressing;
                 info.ProgressTime = TimeSpan.FromSeconds(0);
 
                 if (progIndex == eProgIndex.ShortTest)
@@ -176,7 +176,7 @@ namespace DISP
             progressBar.RemainedTime = info.RemainedTime;
             progressBar.Message = info.Message;
 
-            if (info.State == eProgressState.Running)
+            if (info.State == eProgressState.Progressing)
             {
                 btnScanStart.Content = ResourceManager.GetString("IDS_STOP");
                 btnScanStart.Tag = ResourceManager.GetString("IDS_STOP");
@@ -241,7 +241,7 @@ namespace DISP
                 var info = drive.ProgInfo[(int)progIndex];
                 if (info == null) return;
 
-                info.State = eProgressState.Running;
+                info.State = eProgressState.Progressing;
                 SetProgressInfo(info);
 
                 var capacity = cxt.SelectedDrive.Capacity;
@@ -270,7 +270,7 @@ namespace DISP
                     var info = drive.ProgInfo[(int)progIndex];
                     if (info == null) return;
 
-                    info.State = eProgressState.Running;
+                    info.State = eProgressState.Progressing;
 
                     DISMsg.DISPresMsg req = new DISMsg.DISPresMsg();
                     req.CMD_TYPE = DISMsg.DISPresMsg.eDISP2FCmd_Type.eDISP2FCmd_RECOVER_READSCAN_ERR;
@@ -298,7 +298,7 @@ namespace DISP
                     var info = drive.ProgInfo[(int)progIndex];
                     if (info == null) return;
 
-                    info.State = eProgressState.Running;
+                    info.State = eProgressState.Progressing;
 
                     DISMsg.DISPresMsg req = new DISMsg.DISPresMsg();
                     req.CMD_TYPE = DISMsg.DISPresMsg.eDISP2FCmd_Type.eDISP2FCmd_RECOVER_INTEGRITY_CHECK_ERR;
@@ -318,13 +318,13 @@ namespace DISP
         {
             if (string.IsNullOrEmpty(message))
             {
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", UIMPW.eBlockingCompletionType.None);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", UIMPW.eBlockingCompletionType.eBlockingCompletionType_Unknown);
 
                 MagLogger.LOG_ERR(GetType().Name, "Diagnostic Scan feature is not loaded correctly.");
 
                 Dispatcher.Invoke((Action)(() =>
                 {
-                    var popup = new MagPopup(this, MagPopup.LayoutType.Alert);
+                    var popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
                     popup.PopupTitle = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN");
                     popup.PopupMessage = ResourceManager.GetString("IDS_FAILED_TO_INITIALIZE");
                     popup.ShowPopup();
@@ -383,7 +383,7 @@ namespace DISP
                         else
                             return;
 
-                        if (info.State == eProgressState.Running)
+                        if (info.State == eProgressState.Progressing)
                         {
                             drive = d;
                             break;
@@ -421,7 +421,7 @@ namespace DISP
                             if (m_popup != null && m_popup.IsVisible)
                                 m_popup.Close();
 
-                            m_popup = new MagPopup(this, MagPopup.LayoutType.Alert);
+                            m_popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
                             m_popup.PopupTitle = ResourceManager.GetString("IDS_DIS");
                             m_popup.PopupMessage = ResourceManager.GetString("IDS_DIS_ABORT_FAILED");
                             m_popup.ShowPopup();
@@ -677,7 +677,7 @@ namespace DISP
                 if (progIndex == eProgIndex.SMARTSelfTest)
                     ToggleExportButtonStatus(drive);
 
-                if (m_blockingOperation || (prog.State != eProgressState.Running && isScanInProgress == true))
+                if (m_blockingOperation || (prog.State != eProgressState.Progressing && isScanInProgress == true))
                 {
                     btnScanStart.IsEnabled = false;
                     btnRecovery.IsEnabled = false;
@@ -687,14 +687,14 @@ namespace DISP
                 {
                     btnScanStart.IsEnabled = false;
                     btnRecovery.IsEnabled = false;
-                    prog.State = eProgressState.NA1;
+                    prog.State = eProgressState.Restricted;
                     prog.Message = ResourceManager.GetString("IDS_DIS_LOCKED");
                 }
                 else
                 {
-                    if (prog.State == eProgressState.NA1 && drive.HasAvailVol && drive.HasEnoughSpace)
+                    if (prog.State == eProgressState.Restricted && drive.HasAvailVol && drive.HasEnoughSpace)
                     {
-                        prog.State = eProgressState.Init;
+                        prog.State = eProgressState.Default;
                     }
                     
                     if (progIndex == eProgIndex.ShortTest)
@@ -703,7 +703,7 @@ namespace DISP
                         {
                             btnScanStart.IsEnabled = false;
                             btnRecovery.IsEnabled = false;
-                            prog.State = eProgressState.NA1;   // warning 
+                            prog.State = eProgressState.Restricted;   // warning 
                             if (!drive.HasAvailVol)
                             {
                                 prog.Message = ResourceManager.GetString("IDS_NO_VOLUMES_FOUND");
@@ -723,7 +723,7 @@ namespace DISP
                                 && drive.NVMeDriverType != DISMsg.eNVMeDriverType.eDriver_Quavilor_Supported)
                         {
                             btnScanStart.IsEnabled = false;
-                            prog.State = eProgressState.NA1;
+                            prog.State = eProgressState.Restricted;
 
                             if (drive.NVMeDriverType == DISMsg.eNVMeDriverType.eDriver_Quavilor_Not_Support)
                                 prog.Message = ResourceManager.GetString("IDS_DIS_DRIVER_LOWER_VERSION");
@@ -736,7 +736,7 @@ namespace DISP
                             if (drive.ExtendedExpectedTime == 0 || drive.ShortExpectedTime == 0)
                             {
                                 btnScanStart.IsEnabled = false;
-                                prog.State = eProgressState.NA1;
+                                prog.State = eProgressState.Restricted;
                                 prog.Message = ResourceManager.GetString("IDS_TEMP_INIT_ERROR");
                             }
                         }
@@ -807,7 +807,7 @@ namespace DISP
                     else
                         return;
 
-                    if (info.State == eProgressState.Running)
+                    if (info.State == eProgressState.Progressing)
                     {
                         drive = d;
                         break;
@@ -831,7 +831,7 @@ namespace DISP
                 string logMsg = string.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), ResourceManager.GetString("IDS_DIS"));
                 MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan is completed.");
 
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.Succeeded);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Success);
 
                 // set UI
                 Dispatcher.Invoke((Action)(() =>
@@ -881,7 +881,7 @@ namespace DISP
                 string logMsg = string.Format(ResourceManager.GetString("IDS_POPUP_CANCEL"), ResourceManager.GetString("IDS_DIS"));
                 MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan is canceled.");
 
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.Cancelled);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                 Dispatcher.Invoke((Action)(() =>
                 {
@@ -898,7 +898,7 @@ namespace DISP
                 string logMsg = string.Format(ResourceManager.GetString("IDS_POPUP_CANCEL"), ResourceManager.GetString("IDS_DIS"));
                 MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan is paused.");
 
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.Cancelled);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                 Dispatcher.Invoke((Action)(() =>
                 {
@@ -922,7 +922,7 @@ namespace DISP
                 string logMsg = string.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), ResourceManager.GetString("IDS_DIS"));
                 MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan is completed. Found some error.");
 
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.Cancelled);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                 Dispatcher.Invoke((Action)(() =>
                 {
@@ -977,7 +977,7 @@ namespace DISP
                 string logMsg = string.Format(ResourceManager.GetString("IDS_POPUP_ERROR"), ResourceManager.GetString("IDS_DIS"));
                 MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan is failed.");
 
-                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.Cancelled);
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, false, logMsg, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Error);
 
                 Dispatcher.Invoke((Action)(() =>
                 {
@@ -1025,7 +1025,7 @@ namespace DISP
             int index = 0;
 
             MagLogger.LOG_INF(GetType().Name, "Diagnostic Scan Recovery is completed.");
-            uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", UIMPW.eBlockingCompletionType.None);
+            uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true, "", UIMPW.eBlockingCompletionType.eBlockingCompletionType_Unknown);
 
             Dispatcher.Invoke((Action)(() =>
             {
@@ -1042,7 +1042,7 @@ namespace DISP
                     else
                         return;
 
-                    if (info.State == eProgressState.Running)
+                    if (info.State == eProgressState.Progressing)
                     {
                         drive = d;
                         break;
@@ -1163,7 +1163,7 @@ namespace DISP
                     else
                         return;
 
-                    if (info.State == eProgressState.Running)
+                    if (info.State == eProgressState.Progressing)
                     {
                         drive = d;
                         break;
@@ -1240,7 +1240,7 @@ namespace DISP
                 else
                     return;
 
-                if (info.State == eProgressState.Running)
+                if (info.State == eProgressState.Progressing)
                 {
                     drive = d;
                     break;
@@ -1251,7 +1251,7 @@ namespace DISP
             if (drive == null)
                 return;
 
-            info.State = eProgressState.Init;
+            info.State = eProgressState.Default;
             info.Progress = 0;
             info.ProgressTime = TimeSpan.FromSeconds(0);
             info.RemainedTime = TimeSpan.FromSeconds(0);
@@ -1540,7 +1540,7 @@ namespace DISP
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
             MagLogger.LOG_INF(GetType().Name, "Self-Test Export.");
-            MagPopup m_popup = new MagPopup(this, MagPopup.LayoutType.Alert);
+            MagPopup m_popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
             m_popup.PopupTitle = ResourceManager.GetString("IDS_SAVE");
 
             DISContextValues cxt = null;
@@ -1897,6 +1897,7 @@ namespace DISP
             {
                 this.progressBar.Progress = 100;
                 ShowScanAlert(eScanAlert.Completed_NoError);
+                isScanInProgress = false;
             }));
         }
         #endregion

@@ -33,6 +33,7 @@ namespace MagMain
             MagUserControlBase.Host = this;
 
             AddPage("IDS_DRIVE_DETAILS", "DriveDetails", new DDP.DriveDetails());
+            AddPage("IDS_DIS", "DiagnosticScan", new DISP.DiagnosticScan());
             AddPage("IDS_PB", "PerformanceBenchmark", new PBP.PerformanceBenchmark());
             AddPage("IDS_PO", "PerformanceOptimization", new POP.PerformanceOptimization());
             AddPage("IDS_INFORMATION", "SystemCompatibility", new SCP.SystemInformation());

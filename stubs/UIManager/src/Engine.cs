@@ -32,6 +32,7 @@ namespace UIManager
             m_handlers = new Dictionary<string, Action<JObject>>
             {
                 { DDHandler.GUID, request => DDHandler.Handle(this, request) },
+                { DISHandler.GUID, request => DISHandler.Handle(this, request) },
                 { PBHandler.GUID, request => PBHandler.Handle(this, request) },
                 { POHandler.GUID, request => POHandler.Handle(this, request) },
                 { SCHandler.GUID, request => SCHandler.Handle(this, request) },
