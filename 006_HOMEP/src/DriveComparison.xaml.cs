@@ -157,7 +157,7 @@ namespace HOMEP
 
                 MagRes.MagLogger.LOG_INF("Home", "DriveComparison export completed");
 
-                MagPopup SavePopup = new MagPopup(this, MagPopup.LayoutType.SimpleOneBtn);
+                MagPopup SavePopup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
                 SavePopup.PopupTitle = MagRes.ResourceManager.GetString("IDS_SAVE");
                 SavePopup.PopupMessage = MagRes.ResourceManager.GetString("IDS_SAVE_SUCCESS");
                 SavePopup.ShowPopup();

@@ -21,6 +21,8 @@ namespace MagMain
     {
         private readonly UIMPW uim = UIMPW.Instance;
         private readonly List<KeyValuePair<string, MagUserControlBase>> pages = new List<KeyValuePair<string, MagUserControlBase>>();
+        private readonly HOMEP.DriveComparison home = new HOMEP.DriveComparison();
+        private readonly RadioButton homeEntry;
         private readonly Ellipse helpBadge = new Ellipse { Width = 8, Height = 8, Margin = new Thickness(6, 0, 0, 0), Fill = Brushes.OrangeRed, Visibility = Visibility.Collapsed };
         private UIMPW.UIMPW_DeviceAndFeatInfo drives;
         private int selectedDrive;
@@ -32,6 +34,8 @@ namespace MagMain
             Title = ResourceManager.GetString("IDS_QUAVILOR_MAGICIAN");
             MagUserControlBase.Host = this;
 
+            homeEntry = AddMenu("IDS_HOME_DRIVE_COMPARE", home);
+            homeEntry.IsEnabled = false;
             AddPage("IDS_DRIVE_DETAILS", "DriveDetails", new DDP.DriveDetails());
             AddPage("IDS_DIS", "DiagnosticScan", new DISP.DiagnosticScan());
             AddPage("IDS_PB", "PerformanceBenchmark", new PBP.PerformanceBenchmark());
@@ -91,11 +95,15 @@ namespace MagMain
                     ((IMagCommon)page.Value).DriveListScanNotice(ForFeature(feature));
                 }
 
-                Dispatcher.BeginInvoke(new Action(() =>
+                Dispatcher.BeginInvoke(new Action(() => menu.IsEnabled = true));
+
+                // The drive comparison loads its list when it is first shown, so it opens once its data is in.
+                HOMEP.DriveComparisonInfo.Request(list => Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    menu.IsEnabled = true;
-                    ((RadioButton)menu.Children[0]).IsChecked = true;
-                }));
+                    home.DriveInfoList = list;
+                    homeEntry.IsEnabled = true;
+                    homeEntry.IsChecked = true;
+                })));
             });
         }
 
