@@ -4,7 +4,6 @@
  * re-announces SelectedDrive. DriveInfo raises notifications for its model name and support flag
  * only. The two uint enums give status and error codes.
  */
-using PRP.Commands;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

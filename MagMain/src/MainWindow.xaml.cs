@@ -40,6 +40,7 @@ namespace MagMain
             AddPage("IDS_DIS", "DiagnosticScan", new DISP.DiagnosticScan());
             AddPage("IDS_PB", "PerformanceBenchmark", new PBP.PerformanceBenchmark());
             AddPage("IDS_PO", "PerformanceOptimization", new POP.PerformanceOptimization());
+            AddPage("IDS_DS", "DataSecurity", new DSP.DataSecurity());
             AddPage("IDS_INFORMATION", "SystemCompatibility", new SCP.SystemInformation());
             AddPage("IDS_SE", "SecureErase", new SEP.SecureErase());
             AddPage("IDS_HELP_TITLE", "Help", new HELPP.Help()).Content = new StackPanel

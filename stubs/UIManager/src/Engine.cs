@@ -33,6 +33,7 @@ namespace UIManager
             {
                 { DDHandler.GUID, request => DDHandler.Handle(this, request) },
                 { DISHandler.GUID, request => DISHandler.Handle(this, request) },
+                { DSHandler.GUID, request => DSHandler.Handle(this, request) },
                 { HOMEHandler.GUID, request => HOMEHandler.Handle(this, request) },
                 { PBHandler.GUID, request => PBHandler.Handle(this, request) },
                 { POHandler.GUID, request => POHandler.Handle(this, request) },
