@@ -62,7 +62,7 @@ namespace Tests
                 Assert.Equal(UIMPW.eUIMW_NOTICE.eUIM_NOTICE_SYSTEM_NOTICE, notices[0].Item1);
                 Assert.Contains("\"SYS_NOTICE\"", notices[0].Item2);
                 Assert.Equal(3, info.m_deviceList.Count);
-                Assert.Equal("Quavilor SSD 870 EVO 500GB", info.m_deviceList[1].m_mn);
+                Assert.Equal("Quavilor SSD Q5 500GB", info.m_deviceList[1].m_mn);
                 Assert.Contains(info.m_featInfoList, f => f.m_feat.m_name == "RAPID" && f.m_supportedDevices.Contains(1));
             }
             finally

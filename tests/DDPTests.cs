@@ -23,7 +23,7 @@ namespace Tests
             DDMsg.DDFeatMsg reply = Ask(DDMsg.DDPresMsg.eDDP2FCmd_Type.eDDP2FCmd_DD_REQ_UPDATE_ONE_INFO, 1);
 
             Assert.Equal(DDMsg.DDFeatMsg.eDDF2PResp_Type.eDDF2PResp_UPDATE_ONE_INFO, reply.RESP_TYPE);
-            Assert.Equal("Quavilor SSD 870 EVO 500GB", reply.BASIC_DISKINFO.MODEL);
+            Assert.Equal("Quavilor SSD Q5 500GB", reply.BASIC_DISKINFO.MODEL);
             Assert.Equal(eInterfaceType.eInterface_SATA, reply.BASIC_DISKINFO.INTERFACE_TYPE);
             Assert.Equal(eSATA_Mode.eSATA_MODE_AHCI, reply.BASIC_DISKINFO.INTF_SATA_MODE);
             DDMsg.DDFeatMsg.DD_RESP_PART_INFO volume = reply.BASIC_DISKINFO.PARTITION_VOLUME_MAP.Single();

@@ -19,7 +19,7 @@ namespace Tests
             DriveComparisonInfo.Request(list => answer.TrySetResult(list));
             ObservableCollection<DriveComparisonInfo> entries = await answer.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
-            Assert.Equal(new[] { "Quavilor SSD 980 PRO 1TB", "Quavilor SSD 870 EVO 500GB", "Generic NVMe SSD 512GB" }, entries.Select(e => e.Model));
+            Assert.Equal(new[] { "Quavilor SSD Q9 1TB", "Quavilor SSD Q5 500GB", "Generic NVMe SSD 512GB" }, entries.Select(e => e.Model));
             DriveComparisonInfo sata = entries[1];
             Assert.Equal("SATA", sata.Interface);
             Assert.Equal("Fair", sata.Health);

@@ -41,7 +41,7 @@ namespace Tests
             Assert.Equal(POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_RAPID_RESULT, enabled.RESP_TYPE);
             Assert.Equal(POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLED, enabled.RAPID_RES_INFO.RAPID_RES_VAL);
             Assert.Equal(1u, enabled.RAPID_RES_INFO.RAPID_RES_INDEX);
-            Assert.Equal("S62BNJ0R456789X", enabled.RAPID_RES_INFO.RAPID_RES_SN);
+            Assert.Equal("QV5A50000789X", enabled.RAPID_RES_INFO.RAPID_RES_SN);
 
             POMsg.POFeatMsg status = Send(POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_RAPID_STATUS).Single();
             Assert.Equal(POMsg.POFeatMsg.ePOF2PResp_Type.ePOF2PResp_RAPID_STATUS, status.RESP_TYPE);

@@ -29,7 +29,7 @@ namespace Tests
 
             Assert.Equal(System.Environment.MachineName, Value(system, "Computer Name"));
             Assert.Equal("HDAUDIO", Value(system, "Bus Type"));
-            Assert.Equal(new[] { "Quavilor SSD 980 PRO 1TB", "Quavilor SSD 870 EVO 500GB", "Generic NVMe SSD 512GB" }, drives.Members.Select(m => m.Key));
+            Assert.Equal(new[] { "Quavilor SSD Q9 1TB", "Quavilor SSD Q5 500GB", "Generic NVMe SSD 512GB" }, drives.Members.Select(m => m.Key));
             Assert.Equal(465.76.ToString("0.##") + "GB", Value(drives.Members[1], "Size"));
         }
 

@@ -14,7 +14,7 @@ namespace Tests
         private static SEContext Context()
         {
             SEContext context = new SEContext();
-            context.DriveInfoList.Add(new DriveInfo { ModelName = "Quavilor SSD 870 EVO 500GB", PhyDiskNumber = 1, IsFeatSupported = true });
+            context.DriveInfoList.Add(new DriveInfo { ModelName = "Quavilor SSD Q5 500GB", PhyDiskNumber = 1, IsFeatSupported = true });
             return context;
         }
 

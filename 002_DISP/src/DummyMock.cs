@@ -19,7 +19,7 @@ namespace DISP
             {
                 DriveInfo drive = new DriveInfo
                 {
-                    ModelName = "Quavilor SSD 870 EVO 500GB " + index,
+                    ModelName = "Quavilor SSD Q5 500GB " + index,
                     DeviceType = eDeviceType.Sata,
                     Capacity = 500107862016,
                     HasAvailVol = true,
