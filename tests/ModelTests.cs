@@ -29,8 +29,9 @@ namespace Tests
             DSMsg.DSFeatMsg set = SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_SET_EDRIVE, 1, true);
             Assert.Equal(DSMsg.DSFeatMsg.eDSF2PResp_Type.eDSF2PResp_SET_EDRIVE, set.RESP_TYPE);
             Assert.Equal(eDSC_Err.eDSC_Err_SUCCESS, set.DS_RESULT.SET_EDRIVE);
-            Assert.Equal(eDSC_Status.eDSC_Status_Enabled, SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_STATUS, 1).DS_RESULT.EDRIVE);
+            Assert.Equal(eDSC_Status.eDSC_Status_Supported, SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_STATUS, 1).DS_RESULT.EDRIVE);
             SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_SET_EDRIVE, 1, false);
+            Assert.Equal(eDSC_Status.eDSC_Status_Disabled, SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_STATUS, 1).DS_RESULT.EDRIVE);
 
             Assert.Equal(eDSC_Err.eDSC_Err_FAIL, SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_SET_EDRIVE, 2, true).DS_RESULT.SET_EDRIVE);
             Assert.Equal(eDSC_Status.eDSC_Status_Not_Supported, SendDS(DSMsg.DSPresMsg.eDSP2FCmd_Type.eDSP2FCmd_REQ_STATUS, 2).DS_RESULT.EDRIVE);

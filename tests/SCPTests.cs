@@ -26,9 +26,16 @@ namespace Tests
             JObject reply = JObject.Parse(replies[0]);
             JsonParser.ParseDriverSummary(drives, reply);
             JsonParser.ParseSystemSummary(system, reply);
+            Information dummy = new Information();
+            JsonParser.ParseSystemSummary(dummy, JObject.Parse(System.IO.File.ReadAllText("../Dev/App/SC/SCP/Dummy.json")));
 
             Assert.Equal(System.Environment.MachineName, Value(system, "Computer Name"));
             Assert.Equal("HDAUDIO", Value(system, "Bus Type"));
+            Assert.All(new[] { system, dummy }, summary =>
+            {
+                Assert.Equal("Storage", summary.Members[7].Key);
+                Assert.Equal("10.0.19041", Value(summary.Members[7].Members.Last(), "Driver Version"));
+            });
             Assert.Equal(new[] { "Quavilor SSD Q9 1TB", "Quavilor SSD Q5 500GB", "Generic NVMe SSD 512GB" }, drives.Members.Select(m => m.Key));
             Assert.Equal(465.76.ToString("0.##") + "GB", Value(drives.Members[1], "Size"));
         }

@@ -447,6 +447,13 @@ namespace DDP
 
         private void RequestDoneDummy(DDContextValues contextValues)
         {
+            if (IsDriveScanning == true)
+            {
+                IsDriveScanning = false;
+                MagLogger.LOG_INF("DriveDetails", "Update device information is completed.");
+                uimWrapper.NotifyBlockingOperationCompleted(FeatureID, true);
+            }
+
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 // Contxt Update

@@ -898,7 +898,10 @@ namespace PBP
             }
 
             MagLogger.LOG_INF(nameof(PerformanceBenchmark), "Performance Benchmark is started.");
-            uimWrapper.NotifyBlockingOperationStarted(this.FeatureID, false, ResourceManager.GetString("IDS_PB"));
+            if (!ResourceManager.UseDummy())
+            {
+                uimWrapper.NotifyBlockingOperationStarted(this.FeatureID, false, ResourceManager.GetString("IDS_PB"));
+            }
 
             this.isBenchInProgress = true;
             this.RequestPerformBenchMark(contextValues.SelectedDrive.DevIndex);

@@ -230,6 +230,10 @@ namespace SEP
                             // ShowMessage either shows a toast now or stores a pending one,
                             // depending on whether the drive it resolves is the selected one.
                             this.ShowMessage((Byte)entry.PhyDiskNumber, eSE_RESULT.eSE_RESULT_COMPLETE);
+                            if (entry == context.SelectedDrive)
+                            {
+                                this.EnableUsbLayoutControls(!isBlockingOperationRunning);
+                            }
                         }
                     }
                 }));
@@ -271,6 +275,10 @@ namespace SEP
                         if (entry.PhyDiskNumber == featMsg.DISK_INDEX)
                         {
                             entry.IsUsbProgressRunning = false;
+                            if (entry == context.SelectedDrive)
+                            {
+                                this.EnableUsbLayoutControls(!isBlockingOperationRunning);
+                            }
                             foreach (KeyValuePair<SEFeatMsg.eSEF2PErr_Type, eSE_RESULT> kvp in seCtrl.ErrMsgMap)
                             {
                                 if (kvp.Key == err)
@@ -311,15 +319,20 @@ namespace SEP
 
         /// <summary>
         /// Replaces the lists wholesale instead of copying items; the setters raise
-        /// PropertyChanged, so both combos rebind to the new collections.
+        /// PropertyChanged, so both combos rebind to the new collections. The drive list is
+        /// replaced only when it is another one, since a new drive list selects a drive again,
+        /// which asks for the USB list again.
         /// </summary>
         void RequestDoneDummy(SEContext contextValues)
         {
             SEContext context = this.DataContext as SEContext;
-            if (context != null) 
+            if (context != null && context.DriveInfoList != contextValues.DriveInfoList)
             {
                 context.DriveInfoList = contextValues.DriveInfoList;
                 context.DriveIndex = contextValues.DriveIndex;
+            }
+            if (context != null) 
+            {
                 context.UsbInfoList = contextValues.UsbInfoList;
                 context.UsbIndex = contextValues.UsbIndex;
             }

@@ -81,22 +81,25 @@ namespace MagMain
         }
 
         /// <summary>
-        /// The engine's first scan runs off the UI thread; the pages marshal their own updates.
+        /// The engine's first scan runs off the UI thread; each page gets the drive list on the UI
+        /// thread, where its data is bound.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             Task.Run(() =>
             {
                 drives = uim.GetDeviceAndFeatInfo();
-                foreach (KeyValuePair<string, MagUserControlBase> page in pages)
+                Dispatcher.Invoke(new Action(() =>
                 {
-                    UIMPW.UIMPW_FeatInfoAndSupportedDevices feature = drives.m_featInfoList.Find(f => f.m_feat.m_name == page.Key);
-                    page.Value.FeatureID = feature.m_feat.m_id;
-                    ((IMagCommon)page.Value).RegisterCallback();
-                    ((IMagCommon)page.Value).DriveListScanNotice(ForFeature(feature));
-                }
-
-                Dispatcher.BeginInvoke(new Action(() => menu.IsEnabled = true));
+                    foreach (KeyValuePair<string, MagUserControlBase> page in pages)
+                    {
+                        UIMPW.UIMPW_FeatInfoAndSupportedDevices feature = drives.m_featInfoList.Find(f => f.m_feat.m_name == page.Key);
+                        page.Value.FeatureID = feature.m_feat.m_id;
+                        ((IMagCommon)page.Value).RegisterCallback();
+                        ((IMagCommon)page.Value).DriveListScanNotice(ForFeature(feature));
+                    }
+                    menu.IsEnabled = true;
+                }));
 
                 // The drive comparison loads its list when it is first shown, so it opens once its data is in.
                 HOMEP.DriveComparisonInfo.Request(list => Dispatcher.BeginInvoke(new Action(() =>
@@ -143,13 +146,18 @@ namespace MagMain
             Relay(page => page.DriveSelectedNotice(arrangedIndex));
         }
 
+        /// <summary>
+        /// Names the selected drive's new firmware and its notice, or, for a drive with no new
+        /// firmware, its current firmware as the latest version.
+        /// </summary>
         public void ShowUpdateView()
         {
             UIMPW.UIMPW_DeviceInfo drive = drives.m_deviceList[selectedDrive];
+            bool latest = string.IsNullOrEmpty(drive.m_newFwName);
             new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
             {
-                PopupTitle = drive.m_newFwName,
-                PopupMessage = drive.m_fwNotice,
+                PopupTitle = latest ? drive.m_fr : drive.m_newFwName,
+                PopupMessage = latest ? ResourceManager.GetString("IDS_LATEST_VERSION") : drive.m_fwNotice,
             }.ShowPopup();
         }
 

@@ -106,19 +106,20 @@ namespace MagRes.Themes
 
         private void Refresh()
         {
-            bar.Value = state == eProgressState.Default || state == eProgressState.Restricted ? 0 : progress;
+            bar.Value = state == eProgressState.Restricted ? 0 : progress;
             bar.Foreground = state == eProgressState.Error ? Brushes.Firebrick
                 : state == eProgressState.ProgressingWithError || state == eProgressState.Restricted ? Brushes.DarkOrange
                 : Brushes.SteelBlue;
 
-            string times = string.Format(@"{0:0}%  {1:hh\:mm\:ss}", progress, progressTime);
+            string percent = string.Format("{0:0}%", progress);
+            string times = percent + string.Format(@"  {0:hh\:mm\:ss}", progressTime);
             if (remainedTime > TimeSpan.Zero)
             {
                 times += string.Format(@"  / {0:hh\:mm\:ss}", remainedTime);
             }
-            info.Text = state == eProgressState.Default || state == eProgressState.Restricted || state == eProgressState.Error
+            info.Text = state == eProgressState.Restricted || state == eProgressState.Error
                 ? message
-                : (times + "  " + message).Trim();
+                : ((state == eProgressState.Default ? percent : times) + "  " + message).Trim();
         }
     }
 

@@ -78,6 +78,8 @@ namespace UIManager
                 ["IS_USB"] = (int)drive["INTERFACE"] == 3,
                 ["TEMPERATURE"] = drive["TEMPERATURE"],
                 ["IS_QUAVILOR"] = drive["QUAVILOR"],
+                ["IS_QUAVILOR_OEM"] = drive["OEM"],
+                ["IS_QUAVILOR_PSSD"] = drive["PSSD"],
                 ["PARTITION_VOLUME_MAP"] = volumes,
             };
         }

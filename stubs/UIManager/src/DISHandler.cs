@@ -69,7 +69,7 @@ namespace UIManager
                 ["CAPACITY"] = drive["CAPACITY"],
                 ["AVAIL_VOLUME"] = drive["VOLUMES"].HasValues,
                 ["ENOUGH_SPACE"] = drive["VOLUMES"].Any(v => (long)v["FREE"] > 1L << 30),
-                ["DISK_LOCKED"] = false,
+                ["DISK_LOCKED"] = drive["LOCKED"],
                 ["SHORT_EXPECTED_TIME"] = dis["SHORT_TIME"],
                 ["EXTENDED_EXPECTED_TIME"] = dis["EXTENDED_TIME"],
                 ["READ_SCAN_EXECUTED"] = dis["READ_SCAN_ERR"] != null,
@@ -109,6 +109,7 @@ namespace UIManager
                     }
                 }
 
+                engine.Reply(GUID, new JObject { ["RESP_TYPE"] = RESP_PROGRESS, ["SCAN_TYPE"] = scanType, ["PROGRESS"] = 100 });
                 drive["DIS"][scanType == SCAN_FULL ? "READ_SCAN_ERR" : "INTEG_CHECK_ERR"] = new JArray(bad.Select(block => Block(RES_ERROR, block)));
                 s_pausedAt.Remove((uint)drive["INDEX"]);
                 engine.Reply(GUID, new JObject { ["RESP_TYPE"] = execReply, ["SCAN_TYPE"] = scanType, ["ERR_TYPE"] = bad.Count > 0 ? ERR_ERROR : ERR_NO_ERROR });
@@ -131,6 +132,7 @@ namespace UIManager
                     engine.Reply(GUID, new JObject { ["RESP_TYPE"] = RESP_PROGRESS, ["SCAN_TYPE"] = SCAN_SELFTEST, ["PROGRESS"] = progress });
                     engine.Step();
                 }
+                engine.Reply(GUID, new JObject { ["RESP_TYPE"] = RESP_PROGRESS, ["SCAN_TYPE"] = SCAN_SELFTEST, ["PROGRESS"] = 100 });
 
                 // A drive with bad blocks fails the read part of its test (status 7h) at the first one.
                 JToken firstBad = dis["BAD_BLOCKS"].FirstOrDefault();

@@ -1,7 +1,8 @@
 /*
  * STAND-IN: the engine's answers to the data security page (DSP): a drive's Class 0, TCG and
- * encrypted drive (eDrive) states, and the eDrive switch, which the table then keeps. A drive that
- * does not support eDrive cannot be switched.
+ * encrypted drive (eDrive) states, and the eDrive switch, which the table then keeps: on makes the
+ * drive ready to enable (supported), off makes it disabled. A drive that does not support eDrive
+ * cannot be switched.
  */
 using Newtonsoft.Json.Linq;
 
@@ -10,7 +11,7 @@ namespace UIManager
     internal static class DSHandler
     {
         internal const string GUID = "{1E07B29A-BF4B-4BBB-A175-C8A3C12BB9C3}";
-        private const int STATUS_ENABLED = 1, STATUS_DISABLED = 2, STATUS_NOT_SUPPORTED = 3;
+        private const int STATUS_SUPPORTED = 0, STATUS_DISABLED = 2, STATUS_NOT_SUPPORTED = 3;
         private const int ERR_SUCCESS = 0, ERR_FAIL = 1;
 
         internal static void Handle(Engine engine, JObject request)
@@ -30,7 +31,7 @@ namespace UIManager
                 int result = ERR_FAIL;
                 if ((int)ds["EDRIVE"] != STATUS_NOT_SUPPORTED)
                 {
-                    ds["EDRIVE"] = (bool)request["DS_DISK_INFO"]["DS_SET_EDRIVE"] ? STATUS_ENABLED : STATUS_DISABLED;
+                    ds["EDRIVE"] = (bool)request["DS_DISK_INFO"]["DS_SET_EDRIVE"] ? STATUS_SUPPORTED : STATUS_DISABLED;
                     result = ERR_SUCCESS;
                 }
                 engine.Reply(GUID, new JObject { ["RESP_TYPE"] = 1, ["DS_RESULT"] = new JObject { ["SET_EDRIVE"] = result } });

@@ -1,7 +1,7 @@
 /*
  * STAND-IN: the engine's answers to the system compatibility page (SCP): the system information
- * (what .NET tells of this machine: OS, processor, memory, machine and user name; the rest from
- * the table) with a disk entry per drive, and its export as CSV to the file the page names.
+ * (what .NET tells of this machine: OS, processor, machine and user name; the rest from the
+ * table) with a disk entry per drive, and its export as CSV to the file the page names.
  */
 using System;
 using System.Collections.Generic;
@@ -51,7 +51,6 @@ namespace UIManager
             system["OS_INFO"]["ARCH"] = RuntimeInformation.OSArchitecture.ToString();
             system["PROCESSOR_INFO"]["NAME"] = Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER") ?? RuntimeInformation.ProcessArchitecture.ToString();
             system["PROCESSOR_INFO"]["NUM_OF_CORES"] = Environment.ProcessorCount;
-            system["SYSTEM_MEMORY"]["PHY_TOTAL"] = GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024) + " MB";
             system["COMPUTER"]["COMNAME"] = Environment.MachineName;
             system["COMPUTER"]["USERNAME"] = Environment.UserName;
             return system;
@@ -89,7 +88,6 @@ namespace UIManager
                     offset += (ulong)volume["TOTAL"];
                 }
 
-                bool sata = (int)drive["INTERFACE"] == 1;
                 disks.Add(new JObject
                 {
                     ["DISK_INFO"] = new JObject
@@ -108,12 +106,12 @@ namespace UIManager
                         ["PART_INFO_LIST"] = partitions,
                         ["SATA_PROP"] = new JObject
                         {
-                            ["WWID"] = sata ? 0x5002538E40A1B2C3UL : 0UL,
-                            ["MUL_SEC"] = sata ? 16 : 0,
+                            ["WWID"] = drive["WWID"],
+                            ["MUL_SEC"] = drive["MUL_SEC"],
                             ["CUR_SATA_MODE"] = drive["CUR_SPEED"],
                             ["MAX_SATA_MODE"] = drive["MAX_SPEED"],
-                            ["ATA_STD"] = sata ? "ACS-4" : "",
-                            ["IS_AHCI"] = sata,
+                            ["ATA_STD"] = drive["ATA_STD"],
+                            ["IS_AHCI"] = (int)drive["INTERFACE"] == 1,
                         },
                     },
                 });
