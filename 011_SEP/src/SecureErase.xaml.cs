@@ -326,13 +326,13 @@ namespace SEP
         void RequestDoneDummy(SEContext contextValues)
         {
             SEContext context = this.DataContext as SEContext;
-            if (context != null && context.DriveInfoList != contextValues.DriveInfoList)
-            {
-                context.DriveInfoList = contextValues.DriveInfoList;
-                context.DriveIndex = contextValues.DriveIndex;
-            }
             if (context != null) 
             {
+                if (context.DriveInfoList != contextValues.DriveInfoList)
+                {
+                    context.DriveInfoList = contextValues.DriveInfoList;
+                    context.DriveIndex = contextValues.DriveIndex;
+                }
                 context.UsbInfoList = contextValues.UsbInfoList;
                 context.UsbIndex = contextValues.UsbIndex;
             }
