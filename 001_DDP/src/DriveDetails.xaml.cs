@@ -461,8 +461,13 @@ namespace DDP
 
                 if (cxt != null)
                 {
-                    cxt.DriveIndex = contextValues.DriveIndex;
-                    cxt.DriveInfoList = contextValues.DriveInfoList;
+                    // Only another list is taken, and the index after it, so the combo keeps a
+                    // drive; a new list selects a drive again, which asks for its info again.
+                    if (cxt.DriveInfoList != contextValues.DriveInfoList)
+                    {
+                        cxt.DriveInfoList = contextValues.DriveInfoList;
+                        cxt.DriveIndex = contextValues.DriveIndex;
+                    }
 
                     SetVolumeInformation();
                 }

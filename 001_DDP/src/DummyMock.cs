@@ -1,10 +1,10 @@
 /*
  * Stands in for the drive service by answering request messages with random sample data.
  * PushMessageP2F deserializes the JSON message with Newtonsoft.Json and checks its command type. A
- * drive-info request builds a fresh DDContextValues with three random drives and raises
- * W2AMessageCallbackEvent. A SMART request builds twenty random attribute rows and raises
- * W2AMessageSmartCallbackEvent. Either result is delivered on the caller's thread before
- * PushMessageP2F returns.
+ * drive-info request builds a fresh DDContextValues holding one list of three random drives, made
+ * on the first request and kept for every later one, and raises W2AMessageCallbackEvent. A SMART
+ * request builds twenty random attribute rows and raises W2AMessageSmartCallbackEvent. Either
+ * result is delivered on the caller's thread before PushMessageP2F returns.
  */
 using System;
 using System.Collections.ObjectModel;
@@ -32,6 +32,8 @@ namespace DDP
         /// </summary>
         Random random = new Random();
 
+        static readonly ObservableCollection<DriveInfo> drives = new ObservableCollection<DriveInfo>();
+
         /// <summary>
         /// 메시지 보내기
         /// </summary>
@@ -43,10 +45,10 @@ namespace DDP
             if (callMessage.DD_CMD_TYPE == DDMsg.DDPresMsg.eDDP2FCmd_Type.eDDP2FCmd_DD_REQ_UPDATE_ONE_INFO)
             {
                 DDContextValues contextValue = new DDContextValues();
-                contextValue.DriveInfoList = new ObservableCollection<DriveInfo>();
+                contextValue.DriveInfoList = drives;
 
                 int DriveCount = 3;
-                for (int index = 0; index < DriveCount; ++index)
+                for (int index = drives.Count; index < DriveCount; ++index)
                 {
                     DriveInfo info = new DriveInfo();
                     info.ModelName = "QUAVILOR SSD 840 EVO 250GB " + index.ToString();

@@ -1,6 +1,6 @@
 /*
- * Builds three sample performance-optimization entries on each push and hands them asynchronously
- * to the event's subscribers on a subscriber control's UI thread.
+ * Builds three sample performance-optimization entries on the first push and hands that one list,
+ * on every push, asynchronously to the event's subscribers on a subscriber control's UI thread.
  */
 using System;
 using System.Collections.ObjectModel;
@@ -11,6 +11,7 @@ namespace POP
     class DummyMock
     {
         private Random random = new Random();
+        private static readonly ObservableCollection<PerformanceOptimizationInfo> infoList = new ObservableCollection<PerformanceOptimizationInfo>();
         public delegate void RequestDoneCallback(POContextValues contextValues);
         public event RequestDoneCallback W2AMessageCallbackEvent;
 
@@ -19,9 +20,9 @@ namespace POP
 
             POContextValues cv = new POContextValues();
             cv.DriveIndex = 0;
-            cv.POInfoList = new ObservableCollection<PerformanceOptimizationInfo>();
+            cv.POInfoList = infoList;
 
-            for (int i = 0; i < 3; i++)
+            for (int i = infoList.Count; i < 3; i++)
             {
                 PerformanceOptimizationInfo poi = new PerformanceOptimizationInfo();
                 // Suffixes 0, 1 and 2 keep the three model names distinct.

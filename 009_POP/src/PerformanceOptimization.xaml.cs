@@ -441,7 +441,8 @@ namespace POP
         private void RequestDoneDummy(POContextValues contextValues)
         {
             POContextValues viewContentsDataContext = this.DataContext as POContextValues;
-            if (viewContentsDataContext != null)
+            // Only another list is taken: a new list selects a drive again, which asks for info again.
+            if (viewContentsDataContext != null && viewContentsDataContext.POInfoList != contextValues.POInfoList)
             {
                 viewContentsDataContext.POInfoList = contextValues.POInfoList;
                 viewContentsDataContext.DriveIndex = contextValues.DriveIndex;
