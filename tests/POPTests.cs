@@ -28,6 +28,13 @@ namespace Tests
             Assert.True(info.TRIM_STATUS);
             Assert.Equal(1, info.DEVICE_INDEX);
             Assert.Equal(POMsg.POFeatMsg.ePOF2PErr_Type.ePOF2PErr_NO_VOLUME, Send(POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_REQ_DISK_INFO, 2).Single().ERR_TYPE);
+
+            // The TRIM section's visibility reads POStatus, so setting it must announce that section.
+            List<string> changed = new List<string>();
+            PerformanceOptimizationInfo drive = new PerformanceOptimizationInfo();
+            drive.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            drive.POStatus = PerformanceOptimizationInfo.ePerformanceOptimizationStatus.Enabled;
+            Assert.Contains("IsTrimSupported", changed);
         }
 
         [Fact]

@@ -94,9 +94,9 @@ namespace DDP
             if (dialog.ShowDialog() == true)
             {
                 // FileMode.Create replaces an existing file. With Encoding.UTF8, StreamWriter
-                // starts the file with a byte order mark.
-                FileStream fileStream = new FileStream(dialog.FileName, FileMode.Create, FileAccess.ReadWrite);
-                StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+                // starts the file with a byte order mark. Both are released even when a write fails.
+                using FileStream fileStream = new FileStream(dialog.FileName, FileMode.Create, FileAccess.ReadWrite);
+                using StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
 
                 var smartValues = this.lbSMARTValues.ItemsSource as ObservableCollection<SmartInfo>;
                 // If the bound source is not an ObservableCollection<SmartInfo>, the file has

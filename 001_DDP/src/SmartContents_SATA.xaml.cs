@@ -231,9 +231,9 @@ namespace DDP
             if (dlg.ShowDialog() == true)
             {
                 // FileMode.Create replaces any existing file at the chosen path before the items
-                // source is checked.
-                FileStream fs = new FileStream(dlg.FileName, FileMode.Create, FileAccess.ReadWrite);
-                StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
+                // source is checked. Both are released even when a write fails.
+                using FileStream fs = new FileStream(dlg.FileName, FileMode.Create, FileAccess.ReadWrite);
+                using StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
                 ObservableCollection<SmartInfo> data = lbSMARTValues.ItemsSource as ObservableCollection<SmartInfo>;
                 if (data == null)
                 {

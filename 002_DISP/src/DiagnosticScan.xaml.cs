@@ -1573,6 +1573,7 @@ namespace DISP
                     return;
                 }
 
+                string result = "IDS_SAVE_SUCCESS";
                 try
                 {
                     writer.Write(ResourceManager.GetString("IDS_SMART_SELFTEST") + "," + dt.ToString("yyyy.MM.dd"));
@@ -1602,12 +1603,21 @@ namespace DISP
                 }
                 catch (Exception)
                 {
+                    result = "IDS_SAVE_FAIL";
                 }
 
-                writer.Close();
-                str.Close();
+                try
+                {
+                    writer.Close();
+                    str.Close();
+                }
+                catch (IOException)
+                {
+                    // Closing writes what a failed write left once more; the file is released anyway.
+                    result = "IDS_SAVE_FAIL";
+                }
 
-                m_popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_SUCCESS");
+                m_popup.PopupMessage = ResourceManager.GetString(result);
                 m_popup.ShowPopup();
             }
             else

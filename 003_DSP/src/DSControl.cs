@@ -106,7 +106,9 @@ namespace DSP
                     else
                     {
                         this.driveEStatus = eDriveStatusType.eDriveStatus_READY_TO_ENABLE;
-                        this.txtDSDesc.ItemsSource = StringUtil.SplitStringAsMsgList(this.DS_EDRIVE_DISABLED_DESC_NOT_AVAILABLE);
+                        ObservableCollection<Message> readyMsg = StringUtil.SplitStringAsMsgList(this.DS_READY_TO_ENABLED_DES1);
+                        StringUtil.SplitStringAddToCollection(this.DS_READY_TO_ENABLED_DES2, readyMsg);
+                        this.txtDSDesc.ItemsSource = readyMsg;
                     }
                     break;
                 case eDSC_Status.eDSC_Status_Supported:

@@ -71,7 +71,7 @@ namespace HELPP
                 start = 0;
             }
 
-            var right = i + 30 + emphasis.Length + left;
+            var right = start + MaxLength + emphasis.Length;
             if (right > helpItem.InnerText.Length)
                 right = helpItem.InnerText.Length;
 

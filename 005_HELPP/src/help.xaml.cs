@@ -576,6 +576,8 @@ namespace HELPP
             CheckUpdatableAndReloadHelpTree();
 
             layoutContents.Children.Clear();
+            // A page that needed no scrolling left its scroll handler waiting; it ends with the page.
+            svContents.LayoutUpdated -= svContents_LayoutUpdated;
             CloseToast();
 
             svContents.ScrollToVerticalOffset(0.0);

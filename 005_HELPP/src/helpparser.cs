@@ -78,6 +78,10 @@ namespace HELPP
 
         private bool SetIsUpdatable(string key, string targetVer)
         {
+            // Versions compare part by part as numbers, so 1.10 is newer than 1.9.
+            if (Version.TryParse(_verMgr.GetVersion(key), out var current) && Version.TryParse(targetVer, out var target))
+                return current < target;
+
             if (string.Compare(_verMgr.GetVersion(key), targetVer) < 0)
                 return true;
 
@@ -160,7 +164,7 @@ namespace HELPP
             for (var i = 0; i < sb.Length;)
             {
                 var iStart = _textWithNewLine.IndexOf("[LINK]", i);
-                var iEnd = _textWithNewLine.IndexOf("[/HYPER]", i);
+                var iEnd = _textWithNewLine.IndexOf("[/HYPER]", Math.Max(i, iStart));
                 if (iStart == -1 || iEnd == -1)
                     break;
                 i = iStart;

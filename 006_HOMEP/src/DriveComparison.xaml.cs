@@ -140,7 +140,11 @@ namespace HOMEP
                 }
                 catch(Exception ex)
                 {
-                    MagRes.MagLogger.LOG_ERR("Home", "DriveComparison export Failed");
+                    MagRes.MagLogger.LOG_ERR("Home", "DriveComparison export Failed: " + ex.Message);
+                    MagPopup FailPopup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
+                    FailPopup.PopupTitle = MagRes.ResourceManager.GetString("IDS_SAVE");
+                    FailPopup.PopupMessage = MagRes.ResourceManager.GetString("IDS_SAVE_FAIL");
+                    FailPopup.ShowPopup();
                     return;
                 }
                 finally

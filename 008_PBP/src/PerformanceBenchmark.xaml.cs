@@ -575,10 +575,10 @@ namespace PBP
                 {
                     var record = new BenchScore();
                     record.MeasureTime = featMsg.PB_RESULT.PB_LATEST.PB_RECORD_TIME;
-                    record.MaxSeqRead = contextValues.SelectedDrive.BenchBase.PBSeqRead;
-                    record.MaxSeqWrite = contextValues.SelectedDrive.BenchBase.PBSeqWrite;
-                    record.MaxRanRead = contextValues.SelectedDrive.BenchBase.PBRanRead;
-                    record.MaxRanWrite = contextValues.SelectedDrive.BenchBase.PBRanWrite;
+                    record.MaxSeqRead = driveInfo.BenchBase.PBSeqRead;
+                    record.MaxSeqWrite = driveInfo.BenchBase.PBSeqWrite;
+                    record.MaxRanRead = driveInfo.BenchBase.PBRanRead;
+                    record.MaxRanWrite = driveInfo.BenchBase.PBRanWrite;
                     record.SeqRead = (int)featMsg.PB_RESULT.PB_LATEST.SEQ_READ;
                     record.SeqWrite = (int)featMsg.PB_RESULT.PB_LATEST.SEQ_WRITE;
                     record.RanRead = (int)featMsg.PB_RESULT.PB_LATEST.RAND_READ;
@@ -592,10 +592,10 @@ namespace PBP
                     {
                         var record = new BenchScore();
                         record.MeasureTime = featMsg.PB_RESULT.PB_RECORD[i].PB_RECORD_TIME;
-                        record.MaxSeqRead = contextValues.SelectedDrive.BenchBase.PBSeqRead;
-                        record.MaxSeqWrite = contextValues.SelectedDrive.BenchBase.PBSeqWrite;
-                        record.MaxRanRead = contextValues.SelectedDrive.BenchBase.PBRanRead;
-                        record.MaxRanWrite = contextValues.SelectedDrive.BenchBase.PBRanWrite;
+                        record.MaxSeqRead = driveInfo.BenchBase.PBSeqRead;
+                        record.MaxSeqWrite = driveInfo.BenchBase.PBSeqWrite;
+                        record.MaxRanRead = driveInfo.BenchBase.PBRanRead;
+                        record.MaxRanWrite = driveInfo.BenchBase.PBRanWrite;
                         record.SeqRead = (int)featMsg.PB_RESULT.PB_RECORD[i].SEQ_READ;
                         record.SeqWrite = (int)featMsg.PB_RESULT.PB_RECORD[i].SEQ_WRITE;
                         record.RanRead = (int)featMsg.PB_RESULT.PB_RECORD[i].RAND_READ;
@@ -715,7 +715,7 @@ namespace PBP
         private void SetHistory(int condition)
         {
             PBContextValues contextValues = DataContext as PBContextValues;
-            if (contextValues == null)
+            if (contextValues == null || contextValues.SelectedDrive == null)
             {
                 return;
             }
@@ -851,13 +851,13 @@ namespace PBP
 
             if (driveInfo.LatestScore.MeasureTime != ResourceManager.GetString("IDS_NO_RESULT"))
             {
-                if (contextValues.SelectedDrive.BenchHistory.Count != 0)
+                if (driveInfo.BenchHistory.Count != 0)
                 {
                     DateTime measureTime;
-                    DateTime.TryParse(contextValues.SelectedDrive.BenchHistory[0].MeasureTime, out measureTime);
+                    DateTime.TryParse(driveInfo.BenchHistory[0].MeasureTime, out measureTime);
 
                     DateTime latestTime;
-                    DateTime.TryParse(contextValues.SelectedDrive.LatestScore.MeasureTime, out latestTime);
+                    DateTime.TryParse(driveInfo.LatestScore.MeasureTime, out latestTime);
                     if (DateTime.Compare(latestTime, measureTime) != 0)
                     {
                         driveInfo.BenchHistory.Insert(0, driveInfo.LatestScore);
@@ -973,6 +973,11 @@ namespace PBP
                 catch
                 {
                     MagLogger.LOG_ERR(nameof(PerformanceBenchmark), "PerformanceBenchmark export failed");
+                    new MagPopup(this, MagPopup.LayoutType.OneTextOneButton)
+                    {
+                        PopupTitle = ResourceManager.GetString("IDS_SAVE"),
+                        PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL"),
+                    }.ShowPopup();
                     return;
                 }
                 finally

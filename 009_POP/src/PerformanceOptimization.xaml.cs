@@ -603,8 +603,14 @@ namespace POP
             {
                 if (Wow64DisableWow64FsRedirection(ref old_val))
                 {
-                    System.Diagnostics.Process.Start(new ProcessStartInfo(Path.Combine(System.Environment.SystemDirectory, "dfrgui.exe")) { UseShellExecute = true, Verb = "runas" });
-                    Wow64RevertWow64FsRedirection(old_val);
+                    try
+                    {
+                        System.Diagnostics.Process.Start(new ProcessStartInfo(Path.Combine(System.Environment.SystemDirectory, "dfrgui.exe")) { UseShellExecute = true, Verb = "runas" });
+                    }
+                    finally
+                    {
+                        Wow64RevertWow64FsRedirection(old_val);
+                    }
                 }
             }
             else
@@ -612,6 +618,8 @@ namespace POP
                 System.Diagnostics.Process.Start(new ProcessStartInfo(Path.Combine(System.Environment.SystemDirectory, "dfrgui.exe")) { UseShellExecute = true, Verb = "runas" });
             }
         }
+
+        private const int ERROR_CANCELLED = 1223;
 
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern bool Wow64DisableWow64FsRedirection(ref IntPtr ptr);
@@ -663,7 +671,14 @@ namespace POP
         private void btnPOOptimize_Click(object sender, RoutedEventArgs e)
         {
             SetFeatureUsage(eFeatureUsage.PO_OPTIMIZE_DRIVE);
-            RunDfrgui();
+            try
+            {
+                RunDfrgui();
+            }
+            catch (System.ComponentModel.Win32Exception ex) when (ex.NativeErrorCode == ERROR_CANCELLED)
+            {
+                // The user declined the elevation prompt, so the tool does not start.
+            }
         }
 
         private void cbDrives_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -71,8 +71,8 @@ namespace POP
         private eRAPIDStatus rapidStatus;
 
         /// <summary>
-        /// Backing field for m_bRAPIDDisplayWarning, whose setter raises the notice for the panel
-        /// that reads it.
+        /// Backing field for m_bRAPIDDisplayWarning, whose setter raises the notices for the panels
+        /// that read it.
         /// </summary>
         private bool bRAPIDDisplayWarning;
         
@@ -159,6 +159,7 @@ namespace POP
                 NotifyPropertyChanged("IsRapidSupported");
                 NotifyPropertyChanged("IsRapidEnabled");
                 NotifyPropertyChanged("IsRapidUpdateAvailable");
+                NotifyPropertyChanged("IsRapidErrorOrNotSupported");
             }
         }
         public eRAPIDStatus RAPIDStatus
@@ -236,6 +237,7 @@ namespace POP
             {
                 this.bRAPIDDisplayWarning = value;
                 NotifyPropertyChanged("IsRapidErrorOrNotSupported");
+                NotifyPropertyChanged("IsRapidUpdateAvailable");
             }
         }
         /// <summary>
@@ -319,7 +321,7 @@ namespace POP
 
         /// <summary>
         /// Driven by POStatus, not TrimStatus: visible for Error, Enabled and Windows8AndAbove. The
-        /// TrimStatus setter raises a notice for it, and Update refreshes it as well.
+        /// POStatus and TrimStatus setters raise a notice for it, and Update refreshes it as well.
         /// </summary>
         public Visibility IsTrimSupported
         {
@@ -372,6 +374,7 @@ namespace POP
             get { return this.poStatus; }
             set {
                 this.poStatus = value;
+                NotifyPropertyChanged("IsTrimSupported");
                 NotifyPropertyChanged("IsPOError");
                 NotifyPropertyChanged("IsPONotSupported");
                 NotifyPropertyChanged("IsWindows8AndAbove");

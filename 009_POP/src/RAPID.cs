@@ -389,7 +389,7 @@ namespace POP
                         string warningMsg = MagRes.ResourceManager.GetString("IDS_RAPID_COMPLETE_AFTER_RESTART");
                         new MagPopupTimer(PO, MagPopupTimer.eType.Warning).ShowPopup(20, warningMsg);
                     }));
-                    this.uimWrapper.WriteRAPIDT3Data(context.SelectedDrive.SerialNumber, context.SelectedDrive.RapidUpdateVer, (byte)eRAPID_T3_STATE.ENABLE_FAILURE);
+                    this.uimWrapper.WriteRAPIDT3Data(context.SelectedDrive.SerialNumber, context.SelectedDrive.RapidUpdateVer, (byte)eRAPID_T3_STATE.UPDATE_COMPLETE);
                 }));
             }
             else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_NOT_ENABLED)

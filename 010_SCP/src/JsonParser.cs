@@ -89,8 +89,9 @@ namespace SCP
 					driveSummary.Members.Add(inf);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				MagLogger.LOG_ERR("JsonParser", "The drive summary is incomplete: " + ex.Message);
 			}
 		}
 
@@ -245,8 +246,9 @@ namespace SCP
 				ParseSystemInfo_Display(systemSummary, jToken);
 				ParseSystemInfo_Storage(systemSummary, jToken);
 			}
-			catch
+			catch (Exception ex)
 			{
+				MagLogger.LOG_ERR("JsonParser", "The system summary is incomplete: " + ex.Message);
 			}
 		}
 

@@ -588,14 +588,14 @@ namespace SCP
 
         private void NoticeFromUIM(UIMPW.eUIMW_NOTICE msgType, string msgDetail)
         {
-            // Only system notices are handled; the list is cleared at once, but it is refilled
-            // later inside the Background-priority dispatch.
+            // Only system notices are handled; the list is cleared and refilled inside the
+            // Background-priority dispatch, on the UI thread that reads it.
             if (msgType == UIMPW.eUIMW_NOTICE.eUIM_NOTICE_SYSTEM_NOTICE)
             {
-                cbIssuesList.Clear();
                 NotiMsg_SysNotice noticeSys = JsonConvert.DeserializeObject<NotiMsg_SysNotice>(msgDetail);
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
                 {
+                    cbIssuesList.Clear();
                     if (noticeSys.SYS_NOTICE != null)
                     {
                         foreach (SystemNoticeInfo notiInfo in noticeSys.SYS_NOTICE)

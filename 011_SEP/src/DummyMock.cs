@@ -36,7 +36,7 @@ namespace SEP
 
                 contextValues.UsbInfoList.Add(new UsbInfo
                 {
-                    VolumeLetter = Convert.ToString((105 + i)),
+                    VolumeLetter = Convert.ToString((char)(105 + i)),
                     VolumeName = "Quavilor USB #" + i
                 });
             }

@@ -35,7 +35,7 @@ namespace SEP
         UIMPW uimWrapper = UIMPW.Instance;
         /// <summary>
         /// Holds the popup for a pending result so that drive changes and HideView can close it;
-        /// checkOnPendingToast checks it for null and so creates at most one.
+        /// checkOnPendingToast creates a new one only when none is open.
         /// </summary>
         MagToastPopup toast = null;
         /// <summary>
@@ -226,7 +226,7 @@ namespace SEP
                             // UpdateProgress moves the bar only if this drive and its
                             // SelUsbProgIndex are what is on screen; otherwise it resets the bar
                             // to 0.
-                            this.UpdateProgress(entry.SelUsbProgIndex, entry.UsbProgress);
+                            this.UpdateProgress(entry, entry.SelUsbProgIndex, entry.UsbProgress);
                             // ShowMessage either shows a toast now or stores a pending one,
                             // depending on whether the drive it resolves is the selected one.
                             this.ShowMessage((Byte)entry.PhyDiskNumber, eSE_RESULT.eSE_RESULT_COMPLETE);
@@ -250,7 +250,7 @@ namespace SEP
                         if (entry != null && entry.PhyDiskNumber == featMsg.DISK_INDEX)
                         {
                             entry.UsbProgress = featMsg.PROGRESS;
-                            this.UpdateProgress(entry.SelUsbProgIndex, featMsg.PROGRESS);
+                            this.UpdateProgress(entry, entry.SelUsbProgIndex, featMsg.PROGRESS);
                         }
                     }
                 }));
@@ -472,14 +472,13 @@ namespace SEP
         }
 
         /// <summary>
-        /// Shows progress only when the drive combo matches DriveIndex and usbIndex is the selected
-        /// USB. For example, progress for SelUsbProgIndex 1 while volume 0 is selected sets the bar
-        /// to 0.
+        /// Shows progress only when drive is the selected drive and usbIndex is the selected USB.
+        /// For example, progress for SelUsbProgIndex 1 while volume 0 is selected sets the bar to 0.
         /// </summary>
-        private void UpdateProgress(int usbIndex, int progress)
+        private void UpdateProgress(DriveInfo drive, int usbIndex, int progress)
         {
             SEContext context = this.DataContext as SEContext;
-            if (cbDrives.SelectedIndex == context.DriveIndex && context.UsbIndex == usbIndex)
+            if (drive == context.SelectedDrive && context.UsbIndex == usbIndex)
             {
                 progressUsb.Progress = progress;
             }
@@ -711,16 +710,17 @@ namespace SEP
             }
 
             // The pending toast is shown only when its drive is the current one, and it is created
-            // only while toast is still null.
+            // only while no toast is open; once shown, it is no longer pending.
             if (isPendingToastToShow && pendingToastIndex == context.DriveIndex)
             {
                 this.Dispatcher.Invoke(DispatcherPriority.Render,
                     new Action(() =>
                     {
-                        if (toast == null)
+                        if (toast == null || toast.IsClosed)
                         {
                             toast = new MagToastPopup(this, pendingToastMsg, PopupType.TOAST, pendingToastType);
                             toast.Show();
+                            isPendingToastToShow = false;
                         }
                     }
                 ));
