@@ -67,7 +67,6 @@ namespace HELPP
             var start = i - left;
             if (start < 0)
             {
-                left -= i;
                 start = 0;
             }
 
