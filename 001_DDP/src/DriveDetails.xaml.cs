@@ -27,7 +27,7 @@ namespace DDP
         UIMPW uimWrapper = UIMPW.Instance;
         UIMPW.UIMPW_DeviceAndFeatInfo m_driveList;
         MagVolumeToolTip toolTip;
-        Color[] gradients; // The cache of temparature colors
+        Color[] gradients; // The cache of temperature colors
 
         readonly double TOTAL_VOLUME_WIDTH = 893d;
         readonly double MINIMUM_VOLUME_WIDTH = 40d;
@@ -69,8 +69,6 @@ namespace DDP
             btnUpdate.Content = ResourceManager.GetString("IDS_UPDATE_BTN_TXT");
 
             txtNoDetailVolume.Text = ResourceManager.GetString("IDS_NO_VOLUMES_FOUND");
-
-            btnSMART.Content = ResourceManager.GetString("IDS_HOME_SMART_BTN_TXT");
         }
 
         private void SetDetailViewOption(bool health, bool temper, DDFeatMsg.DD_RESP_DISK_INFO diskinfo, DriveInfo oneDrive)
@@ -83,7 +81,7 @@ namespace DDP
             }
             else
             {
-                oneDrive.HealthValue = eHealthStatus.eHelath_UNKNOWN;
+                oneDrive.HealthValue = eHealthStatus.eHealth_UNKNOWN;
                 oneDrive.TotalWrittenBytes = 0;
             }
 
@@ -197,7 +195,7 @@ namespace DDP
                     && oneDrive.AuthResult == ResourceManager.GetString("IDS_GENUINE_PRODUCT")
                     && m_driveList.m_deviceList[driveIndex].m_pbSR > 4000)
                 {
-                    oneDrive.DetailInterfaceAlert = String.Format(ResourceManager.GetString("IDS_PCIE_GEN4_RECOMMEND"));
+                    oneDrive.DetailInterfaceAlert = ResourceManager.GetString("IDS_PCIE_GEN4_RECOMMEND");
                 }
                 if (diskinfo.INTF_NVME_DRIVER.Contains("Quavilor"))
                 {
@@ -297,7 +295,7 @@ namespace DDP
                 DDContextValues cxt = this.DataContext as DDContextValues;
                 if (cxt == null) return;
 
-                DriveInfo driveSelected = cxt.SelectedDrive as DriveInfo;
+                DriveInfo driveSelected = cxt.SelectedDrive;
                 if (driveSelected == null) return;
 
                 FillOneDriveInfo(featMsg.BASIC_DISKINFO, driveSelected, cxt.DriveIndex);
@@ -337,8 +335,7 @@ namespace DDP
                             if (description_ == "Temperature (K)")
                             {
                                 description_ = "Temperature (C)";
-                                int tmp = -273;
-                                int rawintvalue_ = Convert.ToInt32(featMsg.SMARTINFO.SMART_VALUE_LIST[i][2], 16) + tmp;
+                                int rawintvalue_ = Convert.ToInt32(featMsg.SMARTINFO.SMART_VALUE_LIST[i][2], 16) - 273;
                                 smartInfoList.Add(new SmartInfo
                                 {
                                     BYTE = featMsg.SMARTINFO.SMART_VALUE_LIST[i][0],
@@ -457,7 +454,7 @@ namespace DDP
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 // Contxt Update
-                DDContextValues cxt = (this as FrameworkElement).DataContext as DDContextValues;
+                DDContextValues cxt = DataContext as DDContextValues;
 
                 if (cxt != null)
                 {
@@ -503,7 +500,7 @@ namespace DDP
             DDContextValues cxt = this.DataContext as DDContextValues;
             if (cxt == null) return;
 
-            DriveInfo driveSelected = cxt.SelectedDrive as DriveInfo;
+            DriveInfo driveSelected = cxt.SelectedDrive;
             if (driveSelected == null) return;
 
             List<VolumeInfo> volumes = driveSelected.VolumeInfoList;
@@ -591,11 +588,11 @@ namespace DDP
             {
                 DummyMock dummy = new DummyMock();
                 dummy.W2AMessageCallbackEvent += new DummyMock.RequestDoneCallback(RequestDoneDummy);
-                dummy.PushMessageP2F("", pushMsg.ToString());
+                dummy.PushMessageP2F("", pushMsg);
             }
             else
             {
-                uimWrapper.PushMessageP2F(DDCommon.GetGUID(), pushMsg.ToString());
+                uimWrapper.PushMessageP2F(DDCommon.GetGUID(), pushMsg);
             }
 
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -704,13 +701,13 @@ namespace DDP
 
             if (ResourceManager.UseDummy() == false)
             {
-                uimWrapper.PushMessageP2F(DDCommon.GetGUID(), pushMsg.ToString());
+                uimWrapper.PushMessageP2F(DDCommon.GetGUID(), pushMsg);
             }
             else
             {
                 DummyMock dummy = new DummyMock();
                 dummy.W2AMessageSmartCallbackEvent += new DummyMock.RequestDoneSMARTCallback(RequestDoneDummySmart);
-                dummy.PushMessageP2F("", pushMsg.ToString());
+                dummy.PushMessageP2F("", pushMsg);
             }
         }
 
@@ -743,10 +740,10 @@ namespace DDP
                 gradients = MakeGradients();
             }
 
-            int gap = (int)(356 - (transform.Angle + 178)) * 10;
-            if (gap < 0) gap = gradients.Length + gap;
+            int colorIndex = (int)(356 - (transform.Angle + 178)) * 10;
+            if (colorIndex < 0) colorIndex = gradients.Length + colorIndex;
 
-            cxt.SelectedDrive.TemperatureColor = new SolidColorBrush(gradients[gap]);
+            cxt.SelectedDrive.TemperatureColor = new SolidColorBrush(gradients[colorIndex]);
         }
 
         /// <summary>
@@ -804,7 +801,7 @@ namespace DDP
         {
             Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {
-                var userContext = (this as FrameworkElement).DataContext as DDContextValues;
+                var userContext = DataContext as DDContextValues;
                 if (userContext != null)
                 {
                     userContext.IsBlockingOperation = state;
@@ -850,7 +847,7 @@ namespace DDP
         {
             this.Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(() =>
             {
-                DDContextValues cxt = (this as FrameworkElement).DataContext as DDContextValues;
+                DDContextValues cxt = DataContext as DDContextValues;
                 if (cxt == null || arrangedIndex < 0) return;
 
                 cxt.DriveIndex = arrangedIndex;

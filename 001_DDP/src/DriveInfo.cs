@@ -101,7 +101,7 @@ namespace DDP
         /// <summary>
         /// 건강상태 원본값
         /// </summary>
-        private eHealthStatus healthValue = eHealthStatus.eHelath_UNKNOWN;
+        private eHealthStatus healthValue = eHealthStatus.eHealth_UNKNOWN;
         /// <summary>
         /// Starts as the unknown status, which every derived property treats as not rated.
         /// </summary>
@@ -292,7 +292,7 @@ namespace DDP
                 // Chooses the singular word when the amount is about one unit: within 0.1 of 1 TB
                 // as a ratio, or an integer quotient of exactly 1 by GB or by MB. Example: 1.05 TB
                 // and 1.9 GB take IDS_WRITTEN, while 3 GB and 2 TB take IDS_WRITTEN_P.
-                if (Math.Abs(((double)TotalWrittenBytes / (double)TB) - 1.0f) < 0.1 ||
+                if (Math.Abs(((double)TotalWrittenBytes / TB) - 1.0f) < 0.1 ||
                     TotalWrittenBytes / GB == 1 ||
                     TotalWrittenBytes / MB == 1)
                 {

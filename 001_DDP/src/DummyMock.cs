@@ -56,7 +56,7 @@ namespace DDP
                     // DriveInterface and InterfaceType are drawn separately, so they can disagree.
                     info.DriveInterface = (random.Next(10) % 2) == 0 ? "SATA" : "NVMe";
                     info.HealthValue = (random.Next(10) % 2) == 0 ?
-                        eHealthStatus.eHelath_UNKNOWN :
+                        eHealthStatus.eHealth_UNKNOWN :
                         eHealthStatus.eHealth_WARN;
                     // 0 to 99 whole TB of 1024⁴ bytes. A value of 0 shows as IDS_NA in
                     // TotalWrittenSize.
@@ -110,9 +110,9 @@ namespace DDP
                         // Reset and then summed so the drive total equals its volumes: 1000 GB
                         // plus 240 MB, which shows as "1000" plus IDS_GB after truncation.
                         info.VolumeTotalSizeBytes = 0;
-                        foreach (VolumeInfo volumes in info.VolumeInfoList)
+                        foreach (VolumeInfo volume in info.VolumeInfoList)
                         {
-                            info.VolumeTotalSizeBytes += volumes.TotalSizeBytes;
+                            info.VolumeTotalSizeBytes += volume.TotalSizeBytes;
                         }
                     }
                     contextValue.DriveInfoList.Add(info);

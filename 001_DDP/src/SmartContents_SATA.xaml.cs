@@ -130,7 +130,7 @@ namespace DDP
         eHealth_GOOD = 0,
         eHealth_WARN = 1,
         eHealth_BAD = 2,
-        eHelath_UNKNOWN = 3
+        eHealth_UNKNOWN = 3
     };
 
     public enum eTBW_Status : uint
@@ -179,7 +179,7 @@ namespace DDP
                 SetNoResult();
 
             attrTitleList = new List<string>()
-            { txtID.Text, txtDescipt.Text, txtThreshold.Text,
+            { txtID.Text, txtDescript.Text, txtThreshold.Text,
                 txtCurVal.Text, txtWrstVal.Text, txtRawdata.Text, txtStatus.Text };
 
             _modelName = modelName;
@@ -211,7 +211,7 @@ namespace DDP
             this.btnExport.Tag = ResourceManager.GetString("IDS_EXPORT");
 
             this.txtID.Text = "ID";
-            this.txtDescipt.Text = "Description";
+            this.txtDescript.Text = "Description";
             this.txtThreshold.Text = "Threshold";
             this.txtCurVal.Text = "Current Value";
             this.txtWrstVal.Text = "Worst Value";

@@ -129,9 +129,6 @@ namespace DDP
         {
             get
             {
-                ulong TB = (1024 * 1024) * (ulong)(1024 * 1024);
-                ulong GB = TB / 1024;
-                ulong MB = GB / 1024;
                 // Picks its unit from the used value alone, so the unit can differ from the one in
                 // TotalSizeString.
                 if (UsedSizeBytes >= TB)
@@ -152,9 +149,6 @@ namespace DDP
         {
             get
             {
-                ulong TB = (1024 * 1024) * (ulong)(1024 * 1024);
-                ulong GB = TB / 1024;
-                ulong MB = GB / 1024;
                 if (UsedSizeBytes >= TB)
                 {
                     return string.Format("{0:f1}" + MagRes.ResourceManager.GetString("IDS_TB") + " " + GetUsedString(), (double)UsedSizeBytes / TB);
@@ -171,13 +165,10 @@ namespace DDP
         }
         private string GetUsedString()
         {
-            ulong TB = (1024 * 1024) * (ulong)(1024 * 1024);
-            ulong GB = TB / 1024;
-            ulong MB = GB / 1024;
             // Uses the same singular rule as the written-bytes text. About one TB, or an integer
             // quotient of exactly one by GB or by MB, takes IDS_USED. Anything else takes
             // IDS_USED_P.
-            if (Math.Abs(((double)UsedSizeBytes / (double)TB) - 1.0f) < 0.1 ||
+            if (Math.Abs(((double)UsedSizeBytes / TB) - 1.0f) < 0.1 ||
                 UsedSizeBytes / GB == 1 ||
                 UsedSizeBytes / MB == 1)
             {
@@ -215,9 +206,6 @@ namespace DDP
         {
             get
             {
-                ulong TB = (1024 * 1024) * (ulong)(1024 * 1024);
-                ulong GB = TB / 1024;
-                ulong MB = GB / 1024;
                 // Picks its own unit from the free value, followed by a space and the word from
                 // GetFreeString.
                 if (FreeSizeBytes >= TB)
@@ -236,10 +224,7 @@ namespace DDP
         }
         private string GetFreeString()
         {
-            ulong TB = (1024 * 1024) * (ulong)(1024 * 1024);
-            ulong GB = TB / 1024;
-            ulong MB = GB / 1024;
-            if (Math.Abs(((double)FreeSizeBytes / (double)TB) - 1.0f) < 0.1 ||
+            if (Math.Abs(((double)FreeSizeBytes / TB) - 1.0f) < 0.1 ||
                 FreeSizeBytes / GB == 1 ||
                 FreeSizeBytes / MB == 1)
             {
