@@ -217,7 +217,7 @@ namespace DISP
     public enum NVMeSelfTestStatus : uint
     {
         OperationCompletedWithoutError_0h = 0,
-        OperationWasAbortedByADeviceSelfTEstCommand_1h = 1,
+        OperationWasAbortedByADeviceSelfTestCommand_1h = 1,
         OperationWasAbortedByAControllerLevelReset_2h = 2,
         OperationWasAbortedDueToARemovalOfANamespaceFromTheNamespaceInventory_3h = 3,
         OperationWasAbortedDueToTheProcessingOfAFormatNVMCommand_4h = 4,

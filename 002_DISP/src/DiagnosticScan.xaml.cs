@@ -46,7 +46,7 @@ namespace DISP
         static double FullScanEstimateTimeBase_NVMe = 0.85;
         static double FullScanEstimateTimeBase_SATA = 2.5;
 
-        private UInt32 RESULT_BLK_COUNT = 0x6AE;
+        internal const UInt32 RESULT_BLK_COUNT = 0x6AE;
         
         public DiagnosticScan()
         {
@@ -96,7 +96,7 @@ namespace DISP
 
             var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
 
-            uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+            uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
         }
 
         private void RequestScanStart()
@@ -128,7 +128,7 @@ namespace DISP
                 }
 
                 var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
 
                 drive.RunningProgIndex = progIndex;
                 var info = drive.ProgInfo[(int)progIndex];
@@ -146,9 +146,9 @@ namespace DISP
                     var capacity = cxt.SelectedDrive.Capacity;
 
                     if (drive.DeviceType == eDeviceType.NVMe)
-                        info.RemainedTime = TimeSpan.FromSeconds(Convert.ToDouble(capacity) / Convert.ToDouble(GB) * 850 / 1000.00);
+                        info.RemainedTime = TimeSpan.FromSeconds(Convert.ToDouble(capacity) / Convert.ToDouble(GB) * FullScanEstimateTimeBase_NVMe);
                     else
-                        info.RemainedTime = TimeSpan.FromSeconds(Convert.ToDouble(capacity) / Convert.ToDouble(GB) * 2500 / 1000.00);
+                        info.RemainedTime = TimeSpan.FromSeconds(Convert.ToDouble(capacity) / Convert.ToDouble(GB) * FullScanEstimateTimeBase_SATA);
 
                 }
                 else
@@ -203,7 +203,7 @@ namespace DISP
                 req.CMD_TYPE = DISMsg.DISPresMsg.eDISP2FCmd_Type.eDISP2FCmd_SCAN_STOP;
 
                 var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
             }), DispatcherPriority.Normal);
         }
 
@@ -215,7 +215,7 @@ namespace DISP
                 req.CMD_TYPE = DISMsg.DISPresMsg.eDISP2FCmd_Type.eDISP2FCmd_PAUSE_READSCAN;
 
                 var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
 
             }), DispatcherPriority.Normal);
         }
@@ -235,7 +235,7 @@ namespace DISP
                 req.DISK_INDEX = m_driveList.m_deviceList[cxt.DriveIndex].m_index;
                 
                 var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
 
                 drive.RunningProgIndex = progIndex;
                 var info = drive.ProgInfo[(int)progIndex];
@@ -277,7 +277,7 @@ namespace DISP
                     req.DISK_INDEX = m_driveList.m_deviceList[cxt.DriveIndex].m_index;
 
                     var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                    uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                    uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
 
                     SetProgressInfo(info);
                 }
@@ -305,7 +305,7 @@ namespace DISP
                     req.DISK_INDEX = m_driveList.m_deviceList[cxt.DriveIndex].m_index;
 
                     var reqJsonString = Newtonsoft.Json.JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented);
-                    uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString.ToString());
+                    uimWrapper.PushMessageP2F(DISMsg.DISCommon.GetGUID(), reqJsonString);
 
                     SetProgressInfo(info);
                 }
@@ -451,8 +451,7 @@ namespace DISP
             setInfo.ExtendedExpectedTime = diskInfo.EXTENDED_EXPECTED_TIME;
             if (setInfo.FullAnalysisUnitList.Count == 0)
             {
-                var blkcount = RESULT_BLK_COUNT;
-                for (int j = 0; j < blkcount; ++j)
+                for (int j = 0; j < RESULT_BLK_COUNT; ++j)
                 {
                     setInfo.FullAnalysisUnitList.Add(new AnalysisUnit { Status = eUnitStatus.Init });
                 }
@@ -495,7 +494,7 @@ namespace DISP
                     case NVMeSelfTestStatus.OperationCompletedWithoutError_0h:
                         statusString = ResourceManager.GetString("IDS_DIS_SELFTEST_STATUS_SUCCESS");
                         break;
-                    case NVMeSelfTestStatus.OperationWasAbortedByADeviceSelfTEstCommand_1h:
+                    case NVMeSelfTestStatus.OperationWasAbortedByADeviceSelfTestCommand_1h:
                         statusString = ResourceManager.GetString("IDS_DIS_SELFTEST_STATUS_ABORTED");
                         break;
                     case NVMeSelfTestStatus.OperationWasAbortedByAControllerLevelReset_2h:
@@ -607,7 +606,7 @@ namespace DISP
                 DISContextValues cxt = DataContext as DISContextValues;
                 if (cxt != null)
                 {
-                    ObservableCollection<DriveInfo> tmpInfoList = new ObservableCollection<DriveInfo>();
+                    ObservableCollection<DriveInfo> driveInfoList = new ObservableCollection<DriveInfo>();
                     for (int j = 0; j < m_driveList.m_deviceList.Count; j++)
                     {
                         if (featMsg.DISK_INFO.DISK_INDEX == m_driveList.m_deviceList[j].m_index)
@@ -623,17 +622,17 @@ namespace DISP
 
                             UpdateLogList(featMsg.DISK_INFO.SELF_TEST_LOG_LIST, diskInfo);
 
-                            tmpInfoList.Add(diskInfo);
+                            driveInfoList.Add(diskInfo);
                         }
                         else
                         {
-                            tmpInfoList.Add(cxt.DriveInfoList[j]);
+                            driveInfoList.Add(cxt.DriveInfoList[j]);
                         }
                     }
 
                     
 
-                    cxt.DriveInfoList = tmpInfoList;
+                    cxt.DriveInfoList = driveInfoList;
 
                     SetResultView();
                 }
@@ -748,14 +747,14 @@ namespace DISP
             }), DispatcherPriority.Normal);
         }
         
-        private void UpdateLogList(IList<DISMsg.DISFeatMsg.DIS_SELFTEST_LOG> featMsg, DriveInfo drive)
+        private void UpdateLogList(IList<DISMsg.DISFeatMsg.DIS_SELFTEST_LOG> logList, DriveInfo drive)
         {
-            if (featMsg != null)
+            if (logList != null)
             {
                 drive.SelfTestLogList.Clear();
-                for (int j = 0; j < featMsg.Count; ++j)
+                for (int j = 0; j < logList.Count; ++j)
                 {
-                    var log = featMsg[j];
+                    var log = logList[j];
                     var option = "";
 
                     if (log.OPTION == DISMsg.DISFeatMsg.eDIS_SelfTestOp.eDIS_SelfTestOpType_SHORT)
@@ -1352,10 +1351,10 @@ namespace DISP
             if (toolTip == null || toolTip.IsClosed)
             {
                 toolTip = new MagToolTip(btnToolTip);
-                string _toolTipText = ResourceManager.GetString("IDS_SHORT_SCAN") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_1") + "\n\n";
-                _toolTipText += ResourceManager.GetString("IDS_FULL_SCAN") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_2") + "\n\n";
-                _toolTipText += ResourceManager.GetString("IDS_SMART_SELFTEST") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_3");
-                toolTip.ShowToolTip(_toolTipText);
+                string toolTipText = ResourceManager.GetString("IDS_SHORT_SCAN") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_1") + "\n\n";
+                toolTipText += ResourceManager.GetString("IDS_FULL_SCAN") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_2") + "\n\n";
+                toolTipText += ResourceManager.GetString("IDS_SMART_SELFTEST") + ": " + ResourceManager.GetString("IDS_DIS_TOOLTIP_3");
+                toolTip.ShowToolTip(toolTipText);
             }
         }
 
@@ -1540,16 +1539,16 @@ namespace DISP
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
             MagLogger.LOG_INF(GetType().Name, "Self-Test Export.");
-            MagPopup m_popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
-            m_popup.PopupTitle = ResourceManager.GetString("IDS_SAVE");
+            MagPopup popup = new MagPopup(this, MagPopup.LayoutType.OneTextOneButton);
+            popup.PopupTitle = ResourceManager.GetString("IDS_SAVE");
 
             DISContextValues cxt = null;
             DriveInfo drive = null;
             cxt = DataContext as DISContextValues;
             if (cxt == null || (drive = cxt.SelectedDrive) == null)
             {
-                m_popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
-                m_popup.ShowPopup();
+                popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
+                popup.ShowPopup();
                 return;
             }
 
@@ -1568,8 +1567,8 @@ namespace DISP
                     writer.Close();
                     str.Close();
 
-                    m_popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
-                    m_popup.ShowPopup();
+                    popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
+                    popup.ShowPopup();
                     return;
                 }
 
@@ -1617,13 +1616,13 @@ namespace DISP
                     result = "IDS_SAVE_FAIL";
                 }
 
-                m_popup.PopupMessage = ResourceManager.GetString(result);
-                m_popup.ShowPopup();
+                popup.PopupMessage = ResourceManager.GetString(result);
+                popup.ShowPopup();
             }
             else
             {
-                m_popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
-                m_popup.ShowPopup();
+                popup.PopupMessage = ResourceManager.GetString("IDS_SAVE_FAIL");
+                popup.ShowPopup();
             }
         }
         #endregion
@@ -1729,30 +1728,27 @@ namespace DISP
                 m_driveList.m_deviceList.Clear();
                 foreach (var item in drivelist.m_deviceList) m_driveList.m_deviceList.Add(item);
                 DISContextValues cxt = new DISContextValues();
-                if (cxt == null)
-                    return;
 
-                ObservableCollection<DriveInfo> tmpInfoList = new ObservableCollection<DriveInfo>();
+                ObservableCollection<DriveInfo> driveInfoList = new ObservableCollection<DriveInfo>();
                
                 foreach (var item in drivelist.m_deviceList)
                 {
-                    var tmp = new DriveInfo();
-                    tmp.ModelName = item.m_mn;
+                    var driveInfo = new DriveInfo();
+                    driveInfo.ModelName = item.m_mn;
 
                     if (item.m_isFeatSupported)
                     {
-                        var blkcount = RESULT_BLK_COUNT;
-                        for (int j = 0; j < blkcount; ++j)
+                        for (int j = 0; j < RESULT_BLK_COUNT; ++j)
                         {
-                            tmp.FullAnalysisUnitList.Add(new AnalysisUnit { Status = eUnitStatus.Init });
-                            tmp.ShortAnalysisUnitList.Add(new AnalysisUnit { Status = eUnitStatus.Init});
+                            driveInfo.FullAnalysisUnitList.Add(new AnalysisUnit { Status = eUnitStatus.Init });
+                            driveInfo.ShortAnalysisUnitList.Add(new AnalysisUnit { Status = eUnitStatus.Init});
                         }
                     }
 
-                    tmpInfoList.Add(tmp);
+                    driveInfoList.Add(driveInfo);
 
                 }
-                cxt.DriveInfoList = tmpInfoList;
+                cxt.DriveInfoList = driveInfoList;
                
                 cxt.DriveIndex = 0;
                 DataContext = cxt;
@@ -1889,7 +1885,7 @@ namespace DISP
                     drive.FullAnalysisUnitList[i].Status = eUnitStatus.Prepared;
                 }));
 
-                (sender as BackgroundWorker).ReportProgress((int)(((double)i / (double)drive.FullAnalysisUnitList.Count) * 100));
+                (sender as BackgroundWorker).ReportProgress((int)(((double)i / drive.FullAnalysisUnitList.Count) * 100));
 
                 Thread.Sleep(1);
                 

@@ -27,7 +27,7 @@ namespace DISP
                     ShortExpectedTime = 120,
                     ExtendedExpectedTime = 1800,
                 };
-                for (int block = 0; block < 0x6AE; block++)
+                for (int block = 0; block < DiagnosticScan.RESULT_BLK_COUNT; block++)
                 {
                     drive.FullAnalysisUnitList.Add(new AnalysisUnit());
                     drive.ShortAnalysisUnitList.Add(new AnalysisUnit());
