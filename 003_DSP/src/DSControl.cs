@@ -1,18 +1,12 @@
 using MagRes;
 using System;
-using System.Data;
-using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using CLI;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Newtonsoft.Json;
-using System.Xaml;
-using System.Xaml.Schema;
-using System.Linq.Expressions;
 using System.Collections.ObjectModel;
-using System.IO;
 
 namespace DSP
 {
@@ -37,10 +31,10 @@ namespace DSP
         private string DS_EDRIVE_DISABLED_DESC_NOT_AVAILABLE = ResourceManager.GetString("IDS_DS_EDRIVE_DISABLED_DESC_NOT_AVAILABLE");
         private string DS_READY_TO_ENABLE = ResourceManager.GetString("IDS_DS_READY_TO_ENABLE");
         private string DS_DISABLED = ResourceManager.GetString("IDS_DISABLED");
-        private string IDS_ENABLED = ResourceManager.GetString("IDS_ENABLED");
+        private string DS_ENABLED = ResourceManager.GetString("IDS_ENABLED");
         private string DS_NOT_SUPPORTED = ResourceManager.GetString("IDS_NOT_SUPPORTED");
         private string DS_NOT_SUPPORTED_MODE_EDRIVE = ResourceManager.GetString("IDS_DS_NOT_SUPPORTED_MODE_EDRIVE");
-        private string IDS_FAIL = ResourceManager.GetString("IDS_FAIL");
+        private string DS_FAIL = ResourceManager.GetString("IDS_FAIL");
 
         private string DS_READY_TO_ENABLED_DES1 = ResourceManager.GetString("IDS_DS_EDRIVE_SUPPORTED_DESC1");
         private string DS_READY_TO_ENABLED_DES2 = ResourceManager.GetString("IDS_DS_EDRIVE_SUPPORTED_DESC2");
@@ -76,7 +70,7 @@ namespace DSP
             msg.DS_DISK_INFO.DS_DEVINDEX = driveDSInfo.Index;
 
             string sMessage = JsonConvert.SerializeObject(msg, Formatting.Indented);
-            uimWrapper.PushMessageP2F(DSMsg.DSCommon.GetGUID(), sMessage.ToString());
+            uimWrapper.PushMessageP2F(DSMsg.DSCommon.GetGUID(), sMessage);
         }
 
         public void UpdateDiskDSInfo(DriveInfo dsInfo)
@@ -121,7 +115,7 @@ namespace DSP
                     break;
                 case eDSC_Status.eDSC_Status_Enabled:
                     this.driveEStatus = eDriveStatusType.eDriveStatus_HIDE;
-                    this.txtDSState.Text = this.IDS_ENABLED;
+                    this.txtDSState.Text = this.DS_ENABLED;
                     this.txtDSState.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00aaff"));
                     this.txtDSDesc.ItemsSource = StringUtil.SplitStringAsMsgList(this.DS_ENABLED_DESC);
                     break;
@@ -141,7 +135,7 @@ namespace DSP
                     break;
                 default:
                     this.driveEStatus = eDriveStatusType.eDriveStatus_HIDE;
-                    this.txtDSState.Text = this.IDS_FAIL;
+                    this.txtDSState.Text = this.DS_FAIL;
                     this.txtDSState.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#e91a32"));
                     break;
             }
