@@ -13,7 +13,7 @@ namespace PRP
 {
     public class PRContextValues : INotifyPropertyChanged
     {
-        private ObservableCollection<DriveInfo> driveInfoList = new ObservableCollection<DriveInfo>() { } ;
+        private ObservableCollection<DriveInfo> driveInfoList = new ObservableCollection<DriveInfo>();
         private int driveIndex;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -118,7 +118,7 @@ namespace PRP
     };
     public enum ePRC_Err : uint
     {
-        ePRC_Err_UNKOWN = 0,
+        ePRC_Err_UNKNOWN = 0,
         ePRC_Err_SUCCESS = 1,
         ePRC_Err_FAIL = 2,
         ePRC_Err_NOT_PSID_FORMAT = 3
