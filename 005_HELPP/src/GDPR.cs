@@ -14,7 +14,7 @@ namespace HELPP
 
         private string fileNameForGDPRAgreementFlag = "SGN";
         private string guidPageKeyForGDPR = "{86647839-E7C3-47B1-BCC9-D809C5DF121E}";
-        private string guidPageKeyForprivacyNotice = "{AF59FA39-A45B-4EE3-8C4B-6716EA44FB40}";
+        private string guidPageKeyForPrivacyNotice = "{AF59FA39-A45B-4EE3-8C4B-6716EA44FB40}";
 
         public GDPR()
         {
@@ -31,7 +31,7 @@ namespace HELPP
             if (!isGDPRAvailable)
                 return guidPageKeyForGDPR;
 
-            return guidPageKeyForprivacyNotice;
+            return guidPageKeyForPrivacyNotice;
         }
     }
 }

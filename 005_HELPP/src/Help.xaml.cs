@@ -550,9 +550,7 @@ namespace HELPP
             {
                 if (_previousItem != null)
                 {
-                    HelpItem element;
-
-                    element = _previousItem?.DataContext as HelpItem;
+                    HelpItem element = _previousItem.DataContext as HelpItem;
 
                     if (element != null)
                     {
@@ -719,7 +717,7 @@ namespace HELPP
             {
                 if (_previousItem == null) { return; }
 
-                HelpItem element = _previousItem?.DataContext as HelpItem;
+                HelpItem element = _previousItem.DataContext as HelpItem;
                 if (element == null) { return; }
 
                 if (element.IsUpdatable)

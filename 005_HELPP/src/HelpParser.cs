@@ -76,7 +76,7 @@ namespace HELPP
             return GetBreadcrumbs(parent) + " > " + item.Header;
         }
 
-        private bool SetIsUpdatable(string key, string targetVer)
+        private bool IsUpdatable(string key, string targetVer)
         {
             // Versions compare part by part as numbers, so 1.10 is newer than 1.9.
             if (Version.TryParse(_verMgr.GetVersion(key), out var current) && Version.TryParse(targetVer, out var target))
@@ -109,7 +109,7 @@ namespace HELPP
                     _verMgr.SetVersion(item.PageKey, (string) treeViewItem.Header, item.Ver);
                 }
 
-                item.IsUpdatable = SetIsUpdatable(item.PageKey, item.Ver);
+                item.IsUpdatable = IsUpdatable(item.PageKey, item.Ver);
                 if (item.IsUpdatable)
                 {
                     isUpdatableParent = true;
