@@ -78,28 +78,28 @@ namespace HOMEP
                             isRegistered = true;
                         }
 
-                        var btnUp = this.FindVisualChildByName<RepeatButton>(bar, "btnLineUp");
-                        if (btnUp != null)
+                        var btnLineUp = this.FindVisualChildByName<RepeatButton>(bar, "btnLineUp");
+                        if (btnLineUp != null)
                         {
-                            btnUp.Click += ScrollToUp;
+                            btnLineUp.Click += ScrollToUp;
                         }
 
-                        var btnUp2 = this.FindVisualChildByName<RepeatButton>(bar, "btnPageUp");
-                        if (btnUp2 != null)
+                        var btnPageUp = this.FindVisualChildByName<RepeatButton>(bar, "btnPageUp");
+                        if (btnPageUp != null)
                         {
-                            btnUp2.Click += ScrollToUp;
+                            btnPageUp.Click += ScrollToUp;
                         }
 
-                        var btnDown = this.FindVisualChildByName<RepeatButton>(bar, "btnLineDown");
-                        if (btnDown != null)
+                        var btnLineDown = this.FindVisualChildByName<RepeatButton>(bar, "btnLineDown");
+                        if (btnLineDown != null)
                         {
-                            btnDown.Click += ScrollToDown;
+                            btnLineDown.Click += ScrollToDown;
                         }
 
-                        var btnDown2 = this.FindVisualChildByName<RepeatButton>(bar, "btnPageDown");
-                        if (btnDown2 != null)
+                        var btnPageDown = this.FindVisualChildByName<RepeatButton>(bar, "btnPageDown");
+                        if (btnPageDown != null)
                         {
-                            btnDown2.Click += ScrollToDown;
+                            btnPageDown.Click += ScrollToDown;
                         }
                     }
                 }
@@ -122,7 +122,7 @@ namespace HOMEP
                     exportView.DriveCompInfoList = this.driveInfoList;
                     exportView.txtResultsTitle.Text = this.txtTitle.Text;
 
-                    Size size = new Size(exportView.Width, exportView.CalculateDesiredHegith());
+                    Size size = new Size(exportView.Width, exportView.CalculateDesiredHeight());
                     exportView.Measure(size);
                     exportView.Arrange(new Rect(new Point(0, 0), size));
                     exportView.UpdateLayout();
@@ -280,11 +280,11 @@ namespace HOMEP
         {
             try
             {
-                CircleEase e1 = new CircleEase();
-                e1.EasingMode = EasingMode.EaseOut;
+                CircleEase easing = new CircleEase();
+                easing.EasingMode = EasingMode.EaseOut;
 
                 DoubleAnimation doubleAnimation = new System.Windows.Media.Animation.DoubleAnimation();
-                doubleAnimation.EasingFunction = e1;
+                doubleAnimation.EasingFunction = easing;
 
                 doubleAnimation.From = from;
                 doubleAnimation.To = to;

@@ -41,7 +41,7 @@ namespace HOMEP
             this.txtResultsTime.Text = dateTime.ToString("yyyy.MM.dd. HH:mm:ss");
         }
 
-        public double CalculateDesiredHegith()
+        public double CalculateDesiredHeight()
         {
             this.layoutContent.Measure(new Size(this.Width, Double.PositiveInfinity));
             this.layoutHeader.Measure(new Size(this.Width, Double.PositiveInfinity));

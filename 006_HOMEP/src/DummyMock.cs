@@ -23,12 +23,12 @@ namespace HOMEP
 
         public void PushMessageP2F(string guid, string message)
         {
-            HOMEPresMsg _jsonType = JsonConvert.DeserializeObject<HOMEPresMsg>(message);
+            HOMEPresMsg request = JsonConvert.DeserializeObject<HOMEPresMsg>(message);
 
             if (W2AMessageCallbackEvent != null)
             {
                 // Any other command type gets no reply at all.
-                if (HOMEPresMsg.eHOMEP2FCmd_Type.eHOMEP2FCmd_HOME_REQ_BASIC_INFO == _jsonType.HOME_CMD_TYPE)
+                if (HOMEPresMsg.eHOMEP2FCmd_Type.eHOMEP2FCmd_HOME_REQ_BASIC_INFO == request.HOME_CMD_TYPE)
                 {
                     W2AMessageCallbackEvent(string.Empty, RequestBasicInfo());
                 }
@@ -37,38 +37,37 @@ namespace HOMEP
 
         private string RequestBasicInfo()
         {
-            HOMEFeatMsg _respBasicInfo = new HOMEFeatMsg();
-            _respBasicInfo.BASIC_DISKINFO = new List<HOMEFeatMsg.HOME_RESP_DISK_INFO>();
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
-            _respBasicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            HOMEFeatMsg basicInfo = new HOMEFeatMsg();
+            basicInfo.BASIC_DISKINFO = new List<HOMEFeatMsg.HOME_RESP_DISK_INFO>();
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
+            basicInfo.BASIC_DISKINFO.Add(GetDiskInfo());
 
-            string _parseMessage = JsonConvert.SerializeObject(_respBasicInfo, Formatting.Indented);
-            return _parseMessage;
+            return JsonConvert.SerializeObject(basicInfo, Formatting.Indented);
         }
 
         private HOMEFeatMsg.HOME_RESP_DISK_INFO GetDiskInfo()
         {
-            HOMEFeatMsg.HOME_RESP_DISK_INFO _diskInfo = new HOMEFeatMsg.HOME_RESP_DISK_INFO();
-            _diskInfo.MODEL = "QUAVILOR SSD 860 EVO 250GB";
-            _diskInfo.INTERFACE_TYPE = eInterfaceType.eInterface_SATA;
-            _diskInfo.HEALTH_STATUS = eHealthStatus.eHealth_GOOD;
+            HOMEFeatMsg.HOME_RESP_DISK_INFO diskInfo = new HOMEFeatMsg.HOME_RESP_DISK_INFO();
+            diskInfo.MODEL = "QUAVILOR SSD 860 EVO 250GB";
+            diskInfo.INTERFACE_TYPE = eInterfaceType.eInterface_SATA;
+            diskInfo.HEALTH_STATUS = eHealthStatus.eHealth_GOOD;
             // Next(1000, 5000) yields 1000 to 4999, so TBW ranges from 1.000 to 4.999. For
             // example, 2345 becomes 2.345. The double cast prevents integer division.
-            _diskInfo.TBW = (double)random.Next(1000, 5000) / 1000;
+            diskInfo.TBW = (double)random.Next(1000, 5000) / 1000;
             // The ulong literal keeps the product from overflowing int: 250 GiB is 268,435,456,000
             // bytes.
-            _diskInfo.TOTAL_SPACE = 1024UL * 1024 * 1024 * 250;
-            _diskInfo.FREE_SPACE = 1024UL * 1024 * 1024 * 30;
+            diskInfo.TOTAL_SPACE = 1024UL * 1024 * 1024 * 250;
+            diskInfo.FREE_SPACE = 1024UL * 1024 * 1024 * 30;
             // Used space is derived rather than set, so it is always 220 GiB.
-            _diskInfo.USED_SPACE = _diskInfo.TOTAL_SPACE - _diskInfo.FREE_SPACE;
+            diskInfo.USED_SPACE = diskInfo.TOTAL_SPACE - diskInfo.FREE_SPACE;
             // Next(99) yields 0 to 98.
-            _diskInfo.TEMPERATURE = (ushort)random.Next(99);
+            diskInfo.TEMPERATURE = (ushort)random.Next(99);
 
-            return _diskInfo;
+            return diskInfo;
         }
     }
 }

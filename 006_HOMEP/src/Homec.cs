@@ -22,7 +22,7 @@ namespace HOMEP
         eHealth_GOOD = 0x00,
         eHealth_WARN = 0x01,
         eHealth_BAD = 0x02,
-        eHelath_UNKNOWN = 0x03
+        eHealth_UNKNOWN = 0x03
     };
 
     public enum eTBW_Status : uint
