@@ -52,7 +52,7 @@ namespace JALVATO
                 // The categories are rewritten before the change events are raised, so listeners
                 // of Categories and OPTotalSizeString already see the new mode's legend and text.
                 mode = value;
-                // OPSettingRage表示カテゴリを修正
+                // OPSettingRange表示カテゴリを修正
                 CheckAndSetCategoryInfoForOPSettingRange();
                 NotifyPropertyChanged("Mode");
                 NotifyPropertyChanged("OPTotalSizeString");
@@ -60,7 +60,7 @@ namespace JALVATO
             }
         }
         //
-        // OPSettingRage情報カテゴリチェック
+        // OPSettingRange情報カテゴリチェック
         // Mode自動 : 'Custom'
         // Modeカスタム : 'Recommended'
         //
@@ -356,7 +356,7 @@ namespace JALVATO
                 // down to 0 for sizes under 1 MB.
                 if (releasedSize > TB)
                 {
-                    return string.Format("{0:f1}" + MagRes.ResourceManager.GetString("IDS_TB"), (double)releasedSize / (double)TB);
+                    return string.Format("{0:f1}" + MagRes.ResourceManager.GetString("IDS_TB"), (double)releasedSize / TB);
                 }
                 else if (releasedSize > GB)
                 {
@@ -384,18 +384,17 @@ namespace JALVATO
 
                 // Uses the same thresholds and rounding as OPTotalSizeString, but always from
                 // SizeToShrink, whatever MinPercentage is.
-                ulong sizeToShrink = this.SizeToShrink;
-                if (sizeToShrink > TB)
+                if (this.SizeToShrink > TB)
                 {
-                    return string.Format("{0:f1}" + MagRes.ResourceManager.GetString("IDS_TB"), (double)sizeToShrink / (double)TB);
+                    return string.Format("{0:f1}" + MagRes.ResourceManager.GetString("IDS_TB"), (double)this.SizeToShrink / TB);
                 }
-                else if (sizeToShrink > GB)
+                else if (this.SizeToShrink > GB)
                 {
-                    return string.Format("{0}" + MagRes.ResourceManager.GetString("IDS_GB"), sizeToShrink / GB);
+                    return string.Format("{0}" + MagRes.ResourceManager.GetString("IDS_GB"), this.SizeToShrink / GB);
                 }
                 else
                 {
-                    return string.Format("{0}" + MagRes.ResourceManager.GetString("IDS_MB"), sizeToShrink / MB);
+                    return string.Format("{0}" + MagRes.ResourceManager.GetString("IDS_MB"), this.SizeToShrink / MB);
                 }
             }
         }
@@ -524,7 +523,7 @@ namespace JALVATO
                 // shows as 999 in GB, while 1000 GB gives 1000 / 1024 = 0.977, shown as 1.0 in TB.
                 if (DriveTotalSize > (999 * GB))
                 {
-                    return string.Format("{0:f1}{1}", (double)DriveTotalSize / (double)TB, MagRes.ResourceManager.GetString("IDS_TB"));
+                    return string.Format("{0:f1}{1}", (double)DriveTotalSize / TB, MagRes.ResourceManager.GetString("IDS_TB"));
                 }
                 else if (DriveTotalSize > GB)
                 {

@@ -14,7 +14,7 @@ namespace JALVATO
     public class OPContextValues : INotifyPropertyChanged
     {
         //
-        // Overprovisining blocking operation is running flag
+        // Over-provisioning blocking operation is running flag
         //
         private static int isBlockingOperationRunning;
         /// <summary>

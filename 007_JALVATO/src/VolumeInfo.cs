@@ -204,7 +204,7 @@ namespace JALVATO
                 // as 256 in GB, and 1.2 TB as 1.2 in TB.
                 if (this.VolumeSize > (999 * GB))
                 {
-                    return string.Format("{0:f1}{1}", (double)VolumeSize / (double)TB, MagRes.ResourceManager.GetString("IDS_TB"));
+                    return string.Format("{0:f1}{1}", (double)VolumeSize / TB, MagRes.ResourceManager.GetString("IDS_TB"));
                 }
                 else if (this.VolumeSize > GB)
                 {
@@ -226,28 +226,28 @@ namespace JALVATO
             {
                 try
                 {
-                    string tmpStr = "";
+                    string typeText = "";
                     // The type text is matched exactly and case-sensitively against fixed names,
                     // each mapped to a localised resource. Any other type text is shown unchanged.
                     if (this.PartType == "Unallocated")
                     {
-                        tmpStr = MagRes.ResourceManager.GetString("IDS_UNALLOCATED");
+                        typeText = MagRes.ResourceManager.GetString("IDS_UNALLOCATED");
                     }
                     else if (this.PartType == "Free")
                     {
-                        tmpStr = MagRes.ResourceManager.GetString("IDS_FREE");
+                        typeText = MagRes.ResourceManager.GetString("IDS_FREE");
                     }
                     else if (this.PartType == "Unsupported")
                     {
-                        tmpStr = MagRes.ResourceManager.GetString("IDS_OVER_PROV_UNSUPPORTED_PARTITION");       
+                        typeText = MagRes.ResourceManager.GetString("IDS_OVER_PROV_UNSUPPORTED_PARTITION");       
                     }
                     else if (this.PartType == "Recovery Partition")
                     {
-                        tmpStr = MagRes.ResourceManager.GetString("IDS_OVER_PROV_RECOVERY_PARTITION");
+                        typeText = MagRes.ResourceManager.GetString("IDS_OVER_PROV_RECOVERY_PARTITION");
                     }
                     else if (this.PartType == "Unknown")
                     {
-                        tmpStr = MagRes.ResourceManager.GetString("IDS_UNKNOWN");
+                        typeText = MagRes.ResourceManager.GetString("IDS_UNKNOWN");
                     }
                     else if (this.PartType == "AllPartition")
                     {
@@ -257,13 +257,13 @@ namespace JALVATO
                     }
                     else
                     {
-                        tmpStr = this.PartType;
+                        typeText = this.PartType;
                     }
 
                     // Example: 500 GB of type Free gives 500, the GB text, a space and the
                     // localised free text. Any exception, such as from a resource lookup, yields
                     // an empty description.
-                    return string.Format("{0} {1}", this.VolumeSizeString, tmpStr);
+                    return string.Format("{0} {1}", this.VolumeSizeString, typeText);
 
                 }
                 catch
