@@ -52,18 +52,18 @@ namespace PBP
 				// scores.
 				for (int j = 0; j < DriveCnt; j++)
 				{
-					BenchScore _score = new BenchScore();
-					_score.MeasureTime = "YYYY.MM.DD. HH:MM:SS";
-					_score.MaxSeqRead = 4000;
-					_score.MaxSeqWrite = 4000;
-					_score.MaxRanRead = 400000;
-					_score.MaxRanWrite = 400000;
+					BenchScore historyScore = new BenchScore();
+					historyScore.MeasureTime = "YYYY.MM.DD. HH:MM:SS";
+					historyScore.MaxSeqRead = 4000;
+					historyScore.MaxSeqWrite = 4000;
+					historyScore.MaxRanRead = 400000;
+					historyScore.MaxRanWrite = 400000;
 
-					_score.SeqRead = random.Next(_score.MaxSeqRead);
-					_score.SeqWrite = random.Next(_score.MaxSeqWrite);
-					_score.RanRead = random.Next(_score.MaxRanRead);
-					_score.RanWrite = random.Next(_score.MaxRanWrite);
-					item.BenchScores.Add(_score);
+					historyScore.SeqRead = random.Next(historyScore.MaxSeqRead);
+					historyScore.SeqWrite = random.Next(historyScore.MaxSeqWrite);
+					historyScore.RanRead = random.Next(historyScore.MaxRanRead);
+					historyScore.RanWrite = random.Next(historyScore.MaxRanWrite);
+					item.BenchScores.Add(historyScore);
 				}
 
 				cv.DriveInfoList.Add(item);

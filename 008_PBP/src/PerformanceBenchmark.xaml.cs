@@ -20,7 +20,7 @@ namespace PBP
     {
         private bool benchFromHome = false;
         private MagToastPopup toast = null;
-        public const int DEFALUT_SATA_SEQ_MAX = 600;
+        public const int DEFAULT_SATA_SEQ_MAX = 600;
         public const int DEFAULT_SATA_RAND_MAX = 100000;
         public const int DEFAULT_NVME_SEQ_MAX = 4000;
         public const int DEFAULT_NVME_RAND_MAX = 700000;
@@ -88,7 +88,7 @@ namespace PBP
         /// <summary>
         /// Sets basic information
         /// </summary>
-        /// <param name="driveList">Driblist</param>
+        /// <param name="driveList">Drive list</param>
         private void RequestInfo(UIMPW.UIMPW_DeviceAndFeatInfo driveList)
         {
             Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(() =>
@@ -138,7 +138,7 @@ namespace PBP
         /// Requests disk information with index
         /// </summary>
         /// <param name="diskIndex">Disk index</param>
-        private void ReqeustDiksInfo(uint diskIndex)
+        private void RequestDiskInfo(uint diskIndex)
         {
             if (!ResourceManager.UseDummy())
             {
@@ -149,7 +149,7 @@ namespace PBP
 
                 string jsonMsg = JsonConvert.SerializeObject(msg, Formatting.Indented);
 
-                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg.ToString());
+                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg);
             }
         }
 
@@ -167,7 +167,7 @@ namespace PBP
             string jsonMsg = JsonConvert.SerializeObject(msg, Formatting.Indented);
             if (!ResourceManager.UseDummy())
             {
-                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg.ToString());
+                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg);
             }
         }
 
@@ -182,7 +182,7 @@ namespace PBP
             string jsonMsg = JsonConvert.SerializeObject(msg, Formatting.Indented);
             if (!ResourceManager.UseDummy())
             {
-                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg.ToString());
+                uimWrapper.PushMessageP2F(PBMsg.PBCommon.GetGUID(), jsonMsg);
             }
         }
 
@@ -534,8 +534,8 @@ namespace PBP
                     else if (featMsg.PB_DEV_INFO.INTERFACE_TYPE == ePBC_Interface_Type.ePBC_Interface_Type_SATA)
                     {
                         // SATA
-                        driveInfo.BenchBase.PBSeqRead = DEFALUT_SATA_SEQ_MAX;
-                        driveInfo.BenchBase.PBSeqWrite = DEFALUT_SATA_SEQ_MAX;
+                        driveInfo.BenchBase.PBSeqRead = DEFAULT_SATA_SEQ_MAX;
+                        driveInfo.BenchBase.PBSeqWrite = DEFAULT_SATA_SEQ_MAX;
                         driveInfo.BenchBase.PBRanRead = DEFAULT_SATA_RAND_MAX;
                         driveInfo.BenchBase.PBRanWrite = DEFAULT_SATA_RAND_MAX;
                     }
@@ -1023,7 +1023,7 @@ namespace PBP
                 }
 
                 NotifyDriveSelected(cbDrives.SelectedIndex);
-                this.ReqeustDiksInfo(driveInfo.DevIndex);
+                this.RequestDiskInfo(driveInfo.DevIndex);
             }
         }
 
@@ -1148,7 +1148,7 @@ namespace PBP
                 return;
             }
 
-            this.ReqeustDiksInfo(contextValues.SelectedDrive.DevIndex);
+            this.RequestDiskInfo(contextValues.SelectedDrive.DevIndex);
 
             if (this.isPendingToastToShow && this.pendingToastIndex == contextValues.DriveIndex && this.IsViewOnDisplay())
             {

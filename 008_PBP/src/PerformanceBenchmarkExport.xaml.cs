@@ -1,6 +1,6 @@
 /*
  * Builds an export view for one drive: the constructor wraps a model name and a score in a
- * PBexportInfo and makes it the DataContext, so the XAML bindings fill the title, test time, bars
+ * PBExportInfo and makes it the DataContext, so the XAML bindings fill the title, test time, bars
  * and values from it.
  */
 namespace PBP
@@ -19,14 +19,14 @@ namespace PBP
         public PerformanceBenchmarkExport(string modelName, BenchScore score)
         {
             InitializeComponent();
-            DataContext = new PBexportInfo();
+            DataContext = new PBExportInfo();
 
-            var context = DataContext as PBexportInfo;
+            var context = DataContext as PBExportInfo;
             context.ModelName = modelName;
             context.LatestScore = score;
         }
 
-        public class PBexportInfo : INotifyPropertyChanged
+        public class PBExportInfo : INotifyPropertyChanged
         {
             private void NotifyPropertyChanged(String name)
             {
