@@ -37,7 +37,7 @@ namespace POP
                 ePOP2FCmd_REQ_DISK_INFO,
                 ePOP2FCmd_REQ_LAST_TIME,
                 ePOP2FCmd_TRIM_REQ_ENABLE_TRIM,		//used for trim enablement
-                ePOP2FCmd_TRIM_REQ_DISABLE_TRIM,    //used for trim disblement
+                ePOP2FCmd_TRIM_REQ_DISABLE_TRIM,    //used for trim disablement
                 ePOP2FCmd_RAPID_STATUS,
                 ePOP2FCmd_RAPID_ENABLE,
                 ePOP2FCmd_RAPID_DISABLE,
@@ -105,7 +105,7 @@ namespace POP
                 eRAPIDState_NO_DISK_FOUND,
                 eRAPIDState_NEED_UNINSTALL,		//User has to uninstall first!
                 eRAPIDState_ENABLE_FAILED,			//Failed to enable
-                eRAPIDState_ENABLE_FAILED_NEED_UNINSATLL,	//Failed to enable and need uninstall!
+                eRAPIDState_ENABLE_FAILED_NEED_UNINSTALL,	//Failed to enable and need uninstall!
                 eRAPIDState_DISK_INFO_FAILED,
                 eRAPIDState_ENABLED_NOT_AVAILABLE_SYSTEM,	//RAPID is enabled but not available any more on this PC
             }

@@ -86,7 +86,7 @@ namespace POP
             
             POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_START_PO, PO_DISK_INDEX = (byte)dataContext.SelectedDrive.Index };
             string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
-            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr.ToString());
+            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr);
 
             dataContext.SelectedDrive.ProgressInfo.State = eProgressState.Progressing;
             this.progressBar.State = eProgressState.Progressing;
@@ -109,7 +109,7 @@ namespace POP
                 {
                     POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_REQ_DISK_INFO, PO_DISK_INDEX = (byte)viewContentsDataContext.SelectedDrive.Index };
                     string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
-                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr.ToString());
+                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr);
                 }
             }
             else
@@ -192,7 +192,7 @@ namespace POP
 
                     if (driveInfo.POStatus != PerformanceOptimizationInfo.ePerformanceOptimizationStatus.Windows8AndAbove)
                     {
-                        if (featMsg.ERR_TYPE == 0)
+                        if (featMsg.ERR_TYPE == POMsg.POFeatMsg.ePOF2PErr_Type.ePOF2PErr_SUCCESS)
                         {
                             if (featMsg.NON_NTFS_VOL_LIST != null)
                             {
@@ -213,7 +213,7 @@ namespace POP
                         }
                         else if (StandardPerformanceOptimization.m_errMsgMap.ContainsKey(featMsg.ERR_TYPE))
                         {
-                            ((DispatcherObject)this).Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
+                            this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                             {
                                 driveInfo.ProgressInfo.State = eProgressState.Error;
                                 this.progressBar.State = eProgressState.Error;
@@ -335,7 +335,7 @@ namespace POP
                         this.pendingToastType = eToastType.Success;
                     }
                     
-                    if (featMsg.ERR_TYPE != 0 && StandardPerformanceOptimization.m_errMsgMap.ContainsKey(featMsg.ERR_TYPE))
+                    if (featMsg.ERR_TYPE != POMsg.POFeatMsg.ePOF2PErr_Type.ePOF2PErr_SUCCESS && StandardPerformanceOptimization.m_errMsgMap.ContainsKey(featMsg.ERR_TYPE))
                     {
                         this.progressBar.Message = spo.ExtractMessage(StandardPerformanceOptimization.m_errMsgMap[featMsg.ERR_TYPE]);
                         this.progressBar.State = eProgressState.ProgressingWithError;
@@ -522,7 +522,7 @@ namespace POP
                     this.tbTrim.IsChecked = false;
                     POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_TRIM_REQ_ENABLE_TRIM };
                     string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
-                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr.ToString());
+                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr);
                 }
                 else
                 {
@@ -530,7 +530,7 @@ namespace POP
                     this.tbTrim.IsChecked = true;
                     POMsg.POPresMsg message = new POMsg.POPresMsg { PO_CMD_TYPE = POMsg.POPresMsg.ePOP2FCmd_Type.ePOP2FCmd_TRIM_REQ_DISABLE_TRIM };
                     string jsonStr = JsonConvert.SerializeObject(message, Formatting.Indented);
-                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr.ToString());
+                    this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonStr);
                 }
             }
         }
@@ -826,7 +826,7 @@ namespace POP
         public string m_RAPIDPopupMessage = "";
         public string m_RAPIDPopupTitle = "";
         public bool m_bRAPIDPopupPending = false;
-        public bool m_bRAPIDDisalbeRAPID = false;
+        public bool m_bRAPIDDisableRAPID = false;
         
         public void NoticeFromUIM(CLI.UIMPW.eUIMW_NOTICE msgType, string msgDetail)
         {

@@ -108,8 +108,6 @@ namespace POP
         {
             NotifyPropertyChanged("IsRapidSupported");
             NotifyPropertyChanged("IsRapidEnabled");
-            NotifyPropertyChanged("IsRapidSupported");
-            NotifyPropertyChanged("IsRapidEnabled");
             NotifyPropertyChanged("IsRapidUpdateAvailable");
             NotifyPropertyChanged("IsRapidToggleAvailable");
             NotifyPropertyChanged("IsRapidErrorOrNotSupported");
@@ -120,7 +118,7 @@ namespace POP
             NotifyPropertyChanged("IsPOOthers");
             NotifyPropertyChanged("IsPOSupported");
             NotifyPropertyChanged("IsPONotSupported");
-            NotifyPropertyChanged("IsPOOtherCatagory");
+            NotifyPropertyChanged("IsPOOtherCategory");
             NotifyPropertyChanged("IsPOError");
             NotifyPropertyChanged("RapidErrorMsg");
         }
@@ -378,7 +376,7 @@ namespace POP
                 NotifyPropertyChanged("IsPOError");
                 NotifyPropertyChanged("IsPONotSupported");
                 NotifyPropertyChanged("IsWindows8AndAbove");
-                NotifyPropertyChanged("IsPOOtherCatagory");
+                NotifyPropertyChanged("IsPOOtherCategory");
                 NotifyPropertyChanged("IsPOSupported");
             }
         }
@@ -427,7 +425,7 @@ namespace POP
         /// <summary>
         /// The exact complement of IsPOSupported: visible for NotSupported and Windows8AndAbove.
         /// </summary>
-        public Visibility IsPOOtherCatagory
+        public Visibility IsPOOtherCategory
         {
             get
             {

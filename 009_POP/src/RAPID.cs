@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using System.Xaml;
 using CLI;
 using System.Text;
 using MagRes;
@@ -29,7 +28,7 @@ namespace POP
         public RAPID(PerformanceOptimization PO)
         {
             this.PO              = PO;
-            this.context         = ((FrameworkElement)PO).DataContext as POContextValues;
+            this.context         = PO.DataContext as POContextValues;
         }
         public void GetRAPIDState()
         {
@@ -38,12 +37,11 @@ namespace POP
 
             string jsonPOPresCmd = JsonConvert.SerializeObject(POPresCmd, Formatting.Indented);
             PO.RAPIDCallbackDelHandler  += GetRAPIDStatusCallback;
-            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd.ToString());
+            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd);
         }
         private string GetRAPIDMessage(POMsg.POFeatMsg.RAPID_INFO rapidInfo)
         {
-            if (rapidInfo.RAPID_RES_VAL != POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLED &&
-                 rapidInfo.RAPID_RES_VAL != POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLED)
+            if (rapidInfo.RAPID_RES_VAL != POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLED)
             {
                 if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_NOT_AVAILABLE_SYSTEM ||
                      rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLED_NOT_AVAILABLE_SYSTEM)
@@ -78,7 +76,7 @@ namespace POP
                     }
                     return MagRes.ResourceManager.GetString("IDS_SAT_INSTALL_FAILURE");
                 }
-                else if (rapidInfo.RAPID_RES_VAL == 0)
+                else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR)
                 {
                     eRAPID_STATUS status = (eRAPID_STATUS)(rapidInfo.RAPID_ECODE);
                     if (m_rapidErrorMsgMap.ContainsKey(status))
@@ -123,7 +121,7 @@ namespace POP
                 uimWrapper.WriteRAPIDT3Data(rapidInfo.RAPID_RES_SN, "", (byte)eRAPID_T3_STATE.STATE_FAILURE);
             }
             else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_NO_DISK_FOUND ||
-                        (rapidInfo.RAPID_RES_VAL == 0 && rapidInfo.RAPID_ECODE == 44))
+                        (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR && rapidInfo.RAPID_ECODE == (uint)eRAPID_STATUS.eRAPID_STATUS_CLEANUP_REQUIRED))
             {
                 m_rapidEnabled = true;
                 m_rapidDisplayWarning = true;
@@ -150,7 +148,7 @@ namespace POP
                 m_rapidSystemDescStr = GetRAPIDMessage(rapidInfo);
                 uimWrapper.WriteRAPIDT3Data(rapidInfo.RAPID_RES_SN, "", (byte)eRAPID_T3_STATE.STATE_FAILURE);
             }
-            else if (rapidInfo.RAPID_RES_VAL == 0 || rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_DISK_INFO_FAILED
+            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR || rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_DISK_INFO_FAILED
                 || rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_DLL_LOAD_FAILED)
             {
                 m_rapidSystemDescStr = GetRAPIDMessage(rapidInfo);
@@ -180,7 +178,7 @@ namespace POP
 
                 string jsonPOPresCmd = JsonConvert.SerializeObject(POPresCmd, Formatting.Indented);
                 PO.RAPIDCallbackDelHandler  += SetRAPIDEnableCallback;
-                this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd.ToString());
+                this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd);
             }
             else
             {
@@ -193,7 +191,7 @@ namespace POP
 
                 string jsonPOPresCmd = JsonConvert.SerializeObject(POPresCmd, Formatting.Indented);
                 PO.RAPIDCallbackDelHandler  += SetRAPIDDisableCallback;
-                this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd.ToString());
+                this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd);
             }
         }
         private void SetRAPIDEnableCallback(POMsg.POFeatMsg.RAPID_INFO rapidInfo)
@@ -222,7 +220,7 @@ namespace POP
                 }));
                 uimWrapper.WriteRAPIDT3Data(rapidInfo.RAPID_RES_SN, "", (byte)eRAPID_T3_STATE.ENABLE_SUCCESS);
             }
-            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLE_FAILED_NEED_UNINSATLL)
+            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ENABLE_FAILED_NEED_UNINSTALL)
             {
                 m_rapidEnabledIndex = rapidInfo.RAPID_RES_INDEX;
                 m_rapidEnabled = true;
@@ -260,7 +258,7 @@ namespace POP
                 }));
                 uimWrapper.WriteRAPIDT3Data(rapidInfo.RAPID_RES_SN, "", (byte)eRAPID_T3_STATE.ENABLE_FAILURE);
             }
-            else if (rapidInfo.RAPID_RES_VAL == 0)
+            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR)
             {
                 PO.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
@@ -310,7 +308,7 @@ namespace POP
                 else
                 {
                     PO.m_bRAPIDPopupPending = true;
-                    PO.m_bRAPIDDisalbeRAPID = false;
+                    PO.m_bRAPIDDisableRAPID = false;
                     PO.m_RAPIDPopupTitle = popupTitle;
                     PO.m_RAPIDPopupMessage = warningmsg;
                 }
@@ -338,7 +336,7 @@ namespace POP
                  }));
 
             }
-            else if (rapidInfo.RAPID_RES_VAL == 0)
+            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR)
             {
                 PO.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
@@ -356,7 +354,7 @@ namespace POP
 
             string jsonPOPresCmd = JsonConvert.SerializeObject(POPresCmd, Formatting.Indented);
             PO.RAPIDCallbackDelHandler  += SetRAPIDUpdateDisableCallback;
-            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd.ToString());
+            this.uimWrapper.PushMessageP2F(POMsg.POCommon.GetGUID(), jsonPOPresCmd);
         }
 
         private void SetRAPIDUpdateDisableCallback(POMsg.POFeatMsg.RAPID_INFO rapidInfo)
@@ -411,8 +409,6 @@ namespace POP
                         info.m_warningMsg = rapidInfo.RAPID_RES_DESC;
                     }
 
-                    string popupTitle = MagRes.ResourceManager.GetString("IDS_RAPID_MODE");
-
                     string warningMsg = MagRes.ResourceManager.GetString("IDS_RAPID_COMPLETE_AFTER_RESTART");
                     new MagPopupTimer(PO, MagPopupTimer.eType.Warning).ShowPopup(20, warningMsg);
 
@@ -420,7 +416,7 @@ namespace POP
 
                 }));
             }
-            else if (rapidInfo.RAPID_RES_VAL == 0)
+            else if (rapidInfo.RAPID_RES_VAL == POMsg.POFeatMsg.eRAPIDState.eRAPIDState_ERROR)
             {
                 PO.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
