@@ -24,7 +24,7 @@ namespace Tests
             Information system = new Information();
             Information drives = new Information();
             JObject reply = JObject.Parse(replies[0]);
-            JsonParser.ParseDriverSummary(drives, reply);
+            JsonParser.ParseDriveSummary(drives, reply);
             JsonParser.ParseSystemSummary(system, reply);
             Information dummy = new Information();
             JsonParser.ParseSystemSummary(dummy, JObject.Parse(System.IO.File.ReadAllText("../Dev/App/SC/SCP/Dummy.json")));
@@ -50,7 +50,7 @@ namespace Tests
             Information drives = new Information();
 
             JsonParser.ParseSystemSummary(system, reply);
-            JsonParser.ParseDriverSummary(drives, reply);
+            JsonParser.ParseDriveSummary(drives, reply);
 
             Assert.Equal(new[] { "N/A" }, system.Details.Select(d => d.Item));
             Assert.Equal("N/A", Value(system, "Computer Name"));

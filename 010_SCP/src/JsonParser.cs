@@ -8,7 +8,7 @@ namespace SCP
 {
 	public class JsonParser
 	{
-		public static void ParseDriverSummary(Information driveSummary, JObject data)
+		public static void ParseDriveSummary(Information driveSummary, JObject data)
 		{
 			try
 			{
@@ -17,76 +17,76 @@ namespace SCP
 				driveSummary.Details.Clear();
 				foreach (JToken item in data["DISK_LIST"])
 				{
-					JToken jToken = item["DISK_INFO"];
-					Information inf = new Information();
-					inf.Key = jToken["MN"].ToString();
-					string text = jToken["CAPACITY"].ToString();
+					JToken diskInfo = item["DISK_INFO"];
+					Information drive = new Information();
+					drive.Key = diskInfo["MN"].ToString();
+					string capacity = diskInfo["CAPACITY"].ToString();
 					driveSummary.Details.Add(new Detail
 					{
-						Item = jToken["MN"].ToString(),
-						Value = FormatBytes(long.Parse((text.Equals(string.Empty)) ? "0" : text))
+						Item = diskInfo["MN"].ToString(),
+						Value = FormatBytes(long.Parse((capacity.Equals(string.Empty)) ? "0" : capacity))
 					});
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_MODEL_NAME"),
-						Value = jToken["MN"].ToString()
+						Value = diskInfo["MN"].ToString()
 					});
-					string text2 = jToken["SN"].ToString();
-					text2 = text2.Trim();
-					if (text2.Length > 20)
+					string serial = diskInfo["SN"].ToString();
+					serial = serial.Trim();
+					if (serial.Length > 20)
 					{
-						text2 = text2.Substring(0, 20);
+						serial = serial.Substring(0, 20);
 					}
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_SERIAL_NUMBER"),
-						Value = text2
+						Value = serial
 					});
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_MANUFACTURER"),
-						Value = jToken["MANU"].ToString()
+						Value = diskInfo["MANU"].ToString()
 					});
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_FW"),
-						Value = jToken["FW"].ToString()
+						Value = diskInfo["FW"].ToString()
 					});
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_SIZE"),
-						Value = FormatBytes(long.Parse((text.Equals(string.Empty)) ? "0" : text))
+						Value = FormatBytes(long.Parse((capacity.Equals(string.Empty)) ? "0" : capacity))
 					});
-					inf.Details.Add(new Detail
+					drive.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_MAX_LBA"),
-						Value = jToken["MAX_LBA"].ToString()
+						Value = diskInfo["MAX_LBA"].ToString()
 					});
-					JToken jToken2 = jToken["SATA_PROP"];
-					if (jToken2["ATA_STD"] != null && !jToken2["ATA_STD"].ToString().Equals(string.Empty))
+					JToken sataProp = diskInfo["SATA_PROP"];
+					if (sataProp["ATA_STD"] != null && !sataProp["ATA_STD"].ToString().Equals(string.Empty))
 					{
-						inf.Details.Add(new Detail
+						drive.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_ATA_STD"),
-							Value = jToken2["ATA_STD"].ToString()
+							Value = sataProp["ATA_STD"].ToString()
 						});
-						string text3 = string.Format("{0:X16}", ulong.Parse(jToken2["WWID"].ToString()));
-						text3 = text3.Insert(1, "-");
-						text3 = text3.Insert(8, "-");
-						inf.Details.Add(new Detail
+						string worldWideName = string.Format("{0:X16}", ulong.Parse(sataProp["WWID"].ToString()));
+						worldWideName = worldWideName.Insert(1, "-");
+						worldWideName = worldWideName.Insert(8, "-");
+						drive.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_WW"),
-							Value = text3
+							Value = worldWideName
 						});
-						inf.Details.Add(new Detail
+						drive.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_MUL_SECTORS"),
-							Value = jToken2["MUL_SEC"].ToString()
+							Value = sataProp["MUL_SEC"].ToString()
 						});
 					}
-					ParseDriveInfo_Partitions(inf, jToken["PART_INFO_LIST"]);
-					ParseDriveInfo_Volumes(inf, jToken["VOL_INFO_LIST"]);
-					driveSummary.Members.Add(inf);
+					ParseDriveInfo_Partitions(drive, diskInfo["PART_INFO_LIST"]);
+					ParseDriveInfo_Volumes(drive, diskInfo["VOL_INFO_LIST"]);
+					driveSummary.Members.Add(drive);
 				}
 			}
 			catch (Exception ex)
@@ -199,9 +199,9 @@ namespace SCP
 				systemSummary.Key = ResourceManager.GetString("IDS_SYSTEM_SUMMARY");
 				systemSummary.Members.Clear();
 				systemSummary.Details.Clear();
-				JToken jToken = data["SYSTEM_INFO"];
-				JToken jToken2 = jToken["OS_INFO"];
-				if (jToken2 != null)
+				JToken systemInfo = data["SYSTEM_INFO"];
+				JToken osInfo = systemInfo["OS_INFO"];
+				if (osInfo != null)
 				{
 					systemSummary.Details.Add(new Detail
 					{
@@ -211,22 +211,22 @@ namespace SCP
 					systemSummary.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_NAME"),
-						Value = ConvertBytesToString(jToken2["NAME"])
+						Value = ConvertBytesToString(osInfo["NAME"])
 					});
 					systemSummary.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_ARCHITECTURE"),
-						Value = ConvertBytesToString(jToken2["ARCH"])
+						Value = ConvertBytesToString(osInfo["ARCH"])
 					});
 					systemSummary.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_VERSION"),
-						Value = ConvertBytesToString(jToken2["VERSION"])
+						Value = ConvertBytesToString(osInfo["VERSION"])
 					});
 					systemSummary.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_OS_SP"),
-						Value = ConvertBytesToString(jToken2["SERV_PACK"])
+						Value = ConvertBytesToString(osInfo["SERV_PACK"])
 					});
 				}
 				else
@@ -237,14 +237,14 @@ namespace SCP
 						Value = ""
 					});
 				}
-				ParseSystemInfo_Computer(systemSummary, jToken["COMPUTER"]);
-				ParseSystemInfo_OS(systemSummary, jToken["OS_INFO"]);
-				ParseSystemInfo_Sound(systemSummary, jToken["SOUND_DEVICE_INFO"]);
-				ParseSystemInfo_Network(systemSummary, jToken["NETWORK_INFO"]);
-				ParseSystemInfo_DMI(systemSummary, jToken["DMI_INFO"]);
-				ParseSystemInfo_Motherboard(systemSummary, jToken);
-				ParseSystemInfo_Display(systemSummary, jToken);
-				ParseSystemInfo_Storage(systemSummary, jToken);
+				ParseSystemInfo_Computer(systemSummary, systemInfo["COMPUTER"]);
+				ParseSystemInfo_OS(systemSummary, systemInfo["OS_INFO"]);
+				ParseSystemInfo_Sound(systemSummary, systemInfo["SOUND_DEVICE_INFO"]);
+				ParseSystemInfo_Network(systemSummary, systemInfo["NETWORK_INFO"]);
+				ParseSystemInfo_DMI(systemSummary, systemInfo["DMI_INFO"]);
+				ParseSystemInfo_Motherboard(systemSummary, systemInfo);
+				ParseSystemInfo_Display(systemSummary, systemInfo);
+				ParseSystemInfo_Storage(systemSummary, systemInfo);
 			}
 			catch (Exception ex)
 			{
@@ -452,72 +452,72 @@ namespace SCP
 
 		private static void ParseSystemInfo_Display(Information summary, JToken token)
 		{
-			JToken jToken = token["DISP_INFO"];
+			JToken displays = token["DISP_INFO"];
 			Information information = new Information();
 			information.Key = ResourceManager.GetString("IDS_DISPLAY");
-			if (jToken != null && jToken.Count() > 0)
+			if (displays != null && displays.Count() > 0)
 			{
-				foreach (JToken token2 in jToken)
+				foreach (JToken display in displays)
 				{
 					information.Details.Add(new Detail
 					{
-						Item = ConvertBytesToString(token2["CHIPSET"]),
+						Item = ConvertBytesToString(display["CHIPSET"]),
 						Value = ""
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_CHIPSET"),
-						Value = ConvertBytesToString(token2["CHIP_TYPE"])
+						Value = ConvertBytesToString(display["CHIP_TYPE"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_DAC"),
-						Value = ConvertBytesToString(token2["DAC_TYPE"])
+						Value = ConvertBytesToString(display["DAC_TYPE"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_HW_ID"),
-						Value = ConvertBytesToString(token2["HW_ID"])
+						Value = ConvertBytesToString(display["HW_ID"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_LOCN_INFO"),
-						Value = ConvertBytesToString(token2["LOC_INFO"])
+						Value = ConvertBytesToString(display["LOC_INFO"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_DRIVER_DESC"),
-						Value = ConvertBytesToString(token2["DESC"])
+						Value = ConvertBytesToString(display["DESC"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_DRIVER_VER"),
-						Value = ConvertBytesToString(token2["DRIVER_VER"])
+						Value = ConvertBytesToString(display["DRIVER_VER"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_DRIVER_PROVIDER"),
-						Value = ConvertBytesToString(token2["DRIVER_PROV"])
+						Value = ConvertBytesToString(display["DRIVER_PROV"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_INF_FILE"),
-						Value = ConvertBytesToString(token2["INF_FILE"])
+						Value = ConvertBytesToString(display["INF_FILE"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_CHIPSET"),
-						Value = ConvertBytesToString(token2["CHIPSET"])
+						Value = ConvertBytesToString(display["CHIPSET"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_RAM"),
-						Value = ConvertBytesToString(token2["RAM"])
+						Value = ConvertBytesToString(display["RAM"])
 					});
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_DEVICE_ID"),
-						Value = ConvertBytesToString(token2["DEV_ID"])
+						Value = ConvertBytesToString(display["DEV_ID"])
 					});
 				}
 			}
@@ -529,10 +529,10 @@ namespace SCP
 					Value = ""
 				});
 			}
-			Information information2 = new Information();
-			information2.Key = ResourceManager.GetString("IDS_VIDEOADAPTER");
-			information2.Details = information.Details;
-			information.Members.Add(information2);
+			Information videoAdapter = new Information();
+			videoAdapter.Key = ResourceManager.GetString("IDS_VIDEOADAPTER");
+			videoAdapter.Details = information.Details;
+			information.Members.Add(videoAdapter);
 			ParseSystemInfo_Desktop(information, token["DESKTOP"]);
 			summary.Members.Add(information);
 		}
@@ -584,10 +584,10 @@ namespace SCP
 					Value = ""
 				});
 			}
-			Information information2 = new Information();
-			information2.Key = ResourceManager.GetString("IDS_BIOS");
-			information2.Details = information.Details;
-			information.Members.Add(information2);
+			Information bios = new Information();
+			bios.Key = ResourceManager.GetString("IDS_BIOS");
+			bios.Details = information.Details;
+			information.Members.Add(bios);
 			Information information3 = new Information();
 			information3.Key = ResourceManager.GetString("IDS_SYSTEM");
 			if (token != null)
@@ -703,10 +703,10 @@ namespace SCP
 
 		private static void ParseSystemInfo_Motherboard(Information summary, JToken token)
 		{
-			JToken jToken = token["MOTHERBOARD_INFO"];
+			JToken motherboard = token["MOTHERBOARD_INFO"];
 			Information information = new Information();
 			information.Key = ResourceManager.GetString("IDS_MOTHERBOARD");
-			if (jToken != null)
+			if (motherboard != null)
 			{
 				information.Details.Add(new Detail
 				{
@@ -716,17 +716,17 @@ namespace SCP
 				information.Details.Add(new Detail
 				{
 					Item = ResourceManager.GetString("IDS_MB_NAME"),
-					Value = ConvertBytesToString(jToken["NAME"])
+					Value = ConvertBytesToString(motherboard["NAME"])
 				});
 				information.Details.Add(new Detail
 				{
 					Item = ResourceManager.GetString("IDS_CHIPSET"),
-					Value = ConvertBytesToString(jToken["CHIPSET"])
+					Value = ConvertBytesToString(motherboard["CHIPSET"])
 				});
 				information.Details.Add(new Detail
 				{
 					Item = ResourceManager.GetString("IDS_SERIAL_NUMBER"),
-					Value = ConvertBytesToString(jToken["SERIALNO"])
+					Value = ConvertBytesToString(motherboard["SERIALNO"])
 				});
 			}
 			else
@@ -756,25 +756,25 @@ namespace SCP
 						Item = ConvertBytesToString(item["NAME"]),
 						Value = ""
 					});
-					string text = ConvertBytesToString(item["TYPE"]);
+					string type = ConvertBytesToString(item["TYPE"]);
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_IF_TYPE"),
-						Value = text
+						Value = type
 					});
-					string text2 = ConvertBytesToString(item["HW_ADDR"]);
+					string hardwareAddress = ConvertBytesToString(item["HW_ADDR"]);
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_HW_ADD"),
-						Value = text2
+						Value = hardwareAddress
 					});
-					string text3 = ConvertBytesToString(item["MANU"]);
+					string manufacturer = ConvertBytesToString(item["MANU"]);
 					information.Details.Add(new Detail
 					{
 						Item = ResourceManager.GetString("IDS_MANUFACTURER"),
-						Value = text3
+						Value = manufacturer
 					});
-					if (text.Equals(ResourceManager.GetString("IDS_NA")) && text2.Equals(ResourceManager.GetString("IDS_NA")) && text3.Equals(ResourceManager.GetString("IDS_NA")))
+					if (type.Equals(ResourceManager.GetString("IDS_NA")) && hardwareAddress.Equals(ResourceManager.GetString("IDS_NA")) && manufacturer.Equals(ResourceManager.GetString("IDS_NA")))
 					{
 						information.Details.Add(new Detail
 						{
@@ -783,20 +783,20 @@ namespace SCP
 						});
 						continue;
 					}
-					foreach (JToken item2 in item["IP_MASK"])
+					foreach (JToken mask in item["IP_MASK"])
 					{
 						information.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_SUBNET_MASK"),
-							Value = ConvertBytesToString(item2)
+							Value = ConvertBytesToString(mask)
 						});
 					}
-					foreach (JToken item3 in item["GATEWAY"])
+					foreach (JToken gateway in item["GATEWAY"])
 					{
 						information.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_Gateway"),
-							Value = ConvertBytesToString(item3)
+							Value = ConvertBytesToString(gateway)
 						});
 					}
 					information.Details.Add(new Detail
@@ -804,20 +804,20 @@ namespace SCP
 						Item = ResourceManager.GetString("IDS_DHCP"),
 						Value = ConvertBytesToString(item["DHCP"])
 					});
-					foreach (JToken item4 in item["DNS_VAL"])
+					foreach (JToken dns in item["DNS_VAL"])
 					{
 						information.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_DNS"),
-							Value = ConvertBytesToString(item4)
+							Value = ConvertBytesToString(dns)
 						});
 					}
-					foreach (JToken item5 in item["IP_ADDR"])
+					foreach (JToken address in item["IP_ADDR"])
 					{
 						information.Details.Add(new Detail
 						{
 							Item = ResourceManager.GetString("IDS_IP_ADDR"),
-							Value = ConvertBytesToString(item5)
+							Value = ConvertBytesToString(address)
 						});
 					}
 				}
@@ -1264,17 +1264,17 @@ namespace SCP
 
 		private static string ConvertBytesToString(JToken token)
 		{
-			byte[] array = token.ToObject<byte[]>();
-			if (array == null || array.Length == 0)
+			byte[] bytes = token.ToObject<byte[]>();
+			if (bytes == null || bytes.Length == 0)
 			{
 				return ResourceManager.GetString("IDS_NA");
 			}
-			return Encoding.UTF8.GetString(array);
+			return Encoding.UTF8.GetString(bytes);
 		}
 
 		private static string FormatBytes(long bytes)
 		{
-			string[] array = new string[5]
+			string[] units = new string[5]
 			{
 				"B",
 				ResourceManager.GetString("IDS_KB"),
@@ -1282,13 +1282,13 @@ namespace SCP
 				ResourceManager.GetString("IDS_GB"),
 				ResourceManager.GetString("IDS_TB")
 			};
-			int num = 0;
-			double num2 = bytes;
-			for (num = 0; num < array.Length && bytes >= 1024; num++, bytes /= 1024)
+			int unit = 0;
+			double value = bytes;
+			for (unit = 0; unit < units.Length && bytes >= 1024; unit++, bytes /= 1024)
 			{
-				num2 = (double)bytes / 1024.0;
+				value = (double)bytes / 1024.0;
 			}
-			return $"{Math.Round(num2, 2, MidpointRounding.AwayFromZero):0.##}{array[num]}";
+			return $"{Math.Round(value, 2, MidpointRounding.AwayFromZero):0.##}{units[unit]}";
 		}
 
 		private static ulong GetBytesAsMB(ulong val)
@@ -1296,9 +1296,9 @@ namespace SCP
 			return val / 1024 / 1024;
 		}
 
-		private static double GetPercentage(ulong a, ulong b)
+		private static double GetPercentage(ulong total, ulong free)
 		{
-			return 100.0 - (double)(a - b) / (double)a * 100.0;
+			return 100.0 - (double)(total - free) / (double)total * 100.0;
 		}
 	}
 }

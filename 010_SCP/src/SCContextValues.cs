@@ -167,7 +167,7 @@ namespace SCP
         public string Target { get; set; }
         public ObservableCollection<Description> Descriptions { get; set; }
         public string Link { get; set; }
-        public bool ISCommon { get; set; }
+        public bool IsCommon { get; set; }
         public string Serial { get; set; }
         public string Model { get; set; }
 

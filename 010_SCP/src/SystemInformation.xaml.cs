@@ -110,13 +110,13 @@ namespace SCP
             // instead of the wrapper callback.
             if (ResourceManager.UseDummy() == false)
             {
-                uimWrapper.PushMessageP2F(SCCommon.GetGUID(), request.ToString());
+                uimWrapper.PushMessageP2F(SCCommon.GetGUID(), request);
             }
             else
             {
-                DummyMock parser = new DummyMock();
-                parser.ScanDoneHandler += RequestDone;
-                parser.Scan();
+                DummyMock dummy = new DummyMock();
+                dummy.ScanDoneHandler += RequestDone;
+                dummy.Scan();
             }
         }
 
@@ -202,9 +202,9 @@ namespace SCP
                 // and the issue text check below still runs.
                 try
                 {
-                    JObject o = JObject.Parse(message);
-                    JsonParser.ParseDriverSummary(context.DriveSummary, o);
-                    JsonParser.ParseSystemSummary(context.SystemSummary, o);
+                    JObject reply = JObject.Parse(message);
+                    JsonParser.ParseDriveSummary(context.DriveSummary, reply);
+                    JsonParser.ParseSystemSummary(context.SystemSummary, reply);
                 }
                 catch
                 {
@@ -269,7 +269,7 @@ namespace SCP
             // that it uses DriveSummary and swaps the two button styles.
             Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
             {
-                btnSystem.Style = Resources["styleTabBtnSelected"] as Style;;
+                btnSystem.Style = Resources["styleTabBtnSelected"] as Style;
                 btnDrive.Style = Resources["styleTabBtnUnselected"] as Style;
 
                 SCContextValues context = DataContext as SCContextValues;
@@ -312,7 +312,7 @@ namespace SCP
         {
             Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
             {
-                btnSystem.Style = Resources["styleTabBtnUnselected"] as Style; ;
+                btnSystem.Style = Resources["styleTabBtnUnselected"] as Style;
                 btnDrive.Style = Resources["styleTabBtnSelected"] as Style;
 
                 SCContextValues context = DataContext as SCContextValues;
@@ -413,7 +413,7 @@ namespace SCP
                 // In dummy mode no export request is sent, so neither export toast appears.
                 if (ResourceManager.UseDummy() == false)
                 {
-                    uimWrapper.PushMessageP2F(SCCommon.GetGUID(), request.ToString());
+                    uimWrapper.PushMessageP2F(SCCommon.GetGUID(), request);
                 }
             }
         }
@@ -526,7 +526,7 @@ namespace SCP
                 SCContextValues context = DataContext as SCContextValues;
 
                 //1. Make Driveinfo List, CPI List
-                ObservableCollection<DriveInfo> DriveInfoList = new ObservableCollection<DriveInfo>();
+                ObservableCollection<DriveInfo> driveInfoList = new ObservableCollection<DriveInfo>();
 
                 foreach (UIMPW_DeviceInfo device in m_Drivelist.m_deviceList)
                 {
@@ -548,11 +548,11 @@ namespace SCP
                     // notices don't update this drive.
                     driveinfo.IssueList = GetSysNoticesForThisDrive(driveinfo);
 
-                    DriveInfoList.Add(driveinfo);
+                    driveInfoList.Add(driveinfo);
 
                 }
 
-                context.DriveInfoList = DriveInfoList;
+                context.DriveInfoList = driveInfoList;
                 // Resetting to index 0 also raises SelectedDrive, which moves the bound combo box
                 // to the first drive.
                 context.DriveIndex = 0;
@@ -572,7 +572,7 @@ namespace SCP
             {
                 foreach (CompatibilityIssue issue in cbIssuesList)
                 {
-                    if (issue.ISCommon == true)
+                    if (issue.IsCommon == true)
                         notices.Add(issue);
                     else if (info.ModelName.Equals(issue.Model, StringComparison.CurrentCultureIgnoreCase) == true &&
                         info.SN.Equals(issue.Serial, StringComparison.CurrentCultureIgnoreCase) == true)
@@ -604,7 +604,7 @@ namespace SCP
                             cpi.Type = GetCompIssueNoticeType(notiInfo.LEVEL);
                             cpi.Target = notiInfo.STATE;
 
-                            cpi.Category = notiInfo.ITEM; ; //command나 attribute
+                            cpi.Category = notiInfo.ITEM; //command나 attribute
                             string serial = notiInfo.SERIAL.Trim();
                             if (serial.Length > 20)
                             {
@@ -613,7 +613,7 @@ namespace SCP
                             cpi.Serial = serial; //"serial number when there is issue to warn only against special drives, empty for all drives 
 
                             cpi.Model = notiInfo.MODEL;  //"model name when there is issue to warn only against special drives, empty for all drives"
-                            cpi.ISCommon = notiInfo.COMMON;
+                            cpi.IsCommon = notiInfo.COMMON;
 
                             cpi.Descriptions = new ObservableCollection<Description>();
 
@@ -661,9 +661,9 @@ namespace SCP
         /// Maps notice levels to icon types: the warning level becomes Notice, strong recommend
         /// becomes Warning, and any unlisted level becomes None.
         /// </summary>
-        private eType GetCompIssueNoticeType(SystemNoticeInfo.eSYS_NOTICE_LEV lEVEL)
+        private eType GetCompIssueNoticeType(SystemNoticeInfo.eSYS_NOTICE_LEV level)
         {
-            switch (lEVEL)
+            switch (level)
             {
                 case NotiMsg_SysNotice.SystemNoticeInfo.eSYS_NOTICE_LEV.eSYS_NOTICE_LEV_WARNING:
                     return eType.Notice;
