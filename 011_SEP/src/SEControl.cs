@@ -40,12 +40,12 @@ namespace SEP
         {
             if (context.DriveInfoList != null && context.DriveIndex < context.DriveInfoList.Count)
             {
-                SEPresMsg featMsg = new SEPresMsg();
-                featMsg.SE_CMD_TYPE = SEPresMsg.eSEP2FCmd_Type.eSEP2FCmd_GET_USBINFO;
-                featMsg.SE_DISK_INDEX = context.DriveInfoList[context.DriveIndex].PhyDiskNumber;
+                SEPresMsg request = new SEPresMsg();
+                request.SE_CMD_TYPE = SEPresMsg.eSEP2FCmd_Type.eSEP2FCmd_GET_USBINFO;
+                request.SE_DISK_INDEX = context.DriveInfoList[context.DriveIndex].PhyDiskNumber;
 
-                string jsonString = JsonConvert.SerializeObject(featMsg, Newtonsoft.Json.Formatting.Indented);
-                uimWrapper.PushMessageP2F(SECommon.GetGUID(), jsonString.ToString());
+                string jsonString = JsonConvert.SerializeObject(request, Newtonsoft.Json.Formatting.Indented);
+                uimWrapper.PushMessageP2F(SECommon.GetGUID(), jsonString);
             }
         }
 
@@ -57,9 +57,9 @@ namespace SEP
         {
             context.DriveInfoList[context.DriveIndex].IsUsbProgressRunning = true;
 
-            SEPresMsg featMsg = new SEPresMsg();
-            featMsg.SE_CMD_TYPE = SEPresMsg.eSEP2FCmd_Type.eSEP2FCmd_START_MAKEUSB;
-            featMsg.SE_DISK_INDEX = context.DriveInfoList[context.DriveIndex].PhyDiskNumber;
+            SEPresMsg request = new SEPresMsg();
+            request.SE_CMD_TYPE = SEPresMsg.eSEP2FCmd_Type.eSEP2FCmd_START_MAKEUSB;
+            request.SE_DISK_INDEX = context.DriveInfoList[context.DriveIndex].PhyDiskNumber;
 
             String volumeLetter = context.UsbInfoList[context.UsbIndex].VolumeLetter;
             // Keeps only the first two characters, so a value such as "E:\" is sent as "E:";
@@ -68,10 +68,10 @@ namespace SEP
             {
                 volumeLetter = volumeLetter.Substring(0, 2);
             }
-            featMsg.USB_DRV_LETTER = volumeLetter;
+            request.USB_DRV_LETTER = volumeLetter;
 
-            string jsonString = JsonConvert.SerializeObject(featMsg, Newtonsoft.Json.Formatting.Indented);
-            uimWrapper.PushMessageP2F(SECommon.GetGUID(), jsonString.ToString());
+            string jsonString = JsonConvert.SerializeObject(request, Newtonsoft.Json.Formatting.Indented);
+            uimWrapper.PushMessageP2F(SECommon.GetGUID(), jsonString);
         }
     }
 }

@@ -166,12 +166,12 @@ namespace SEP
                         // combo and the start button.
                         if (featMsg.USB_LIST != null && featMsg.USB_LIST.Count > 0)
                         {
-                            foreach (SEFeatMsg.USB_INFO tmpInfo in featMsg.USB_LIST)
+                            foreach (SEFeatMsg.USB_INFO usb in featMsg.USB_LIST)
                             {
                                 UsbInfo info = new UsbInfo();
-                                info.VolumeName = Util.GetUTF8StringFromBytes(tmpInfo.USB_INFO_VOLUME);
-                                info.VolumeLetter = Util.GetUTF8StringFromBytes(tmpInfo.USB_INFO_DRIVE);
-                                info.PhyNumber = tmpInfo.USB_INFO_PHY_NUM;
+                                info.VolumeName = Util.GetUTF8StringFromBytes(usb.USB_INFO_VOLUME);
+                                info.VolumeLetter = Util.GetUTF8StringFromBytes(usb.USB_INFO_DRIVE);
+                                info.PhyNumber = usb.USB_INFO_PHY_NUM;
 
                                 context.UsbInfoList.Add(info);
                                 // USB info is stored on each drive as well
@@ -211,7 +211,7 @@ namespace SEP
                 MagLogger.LOG_INF("SecureErase", "Secure Erase is completed.");
 
                 // "{Feature} has been completed."
-                var message1 = String.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), String.Format(ResourceManager.GetString("IDS_SE")));
+                var message1 = String.Format(ResourceManager.GetString("IDS_POPUP_COMPLETE"), ResourceManager.GetString("IDS_SE"));
                 uimWrapper.NotifyBlockingOperationCompleted(this.FeatureID, false, message1, UIMPW.eBlockingCompletionType.eBlockingCompletionType_Success);
 
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -400,7 +400,7 @@ namespace SEP
                     {
                         this.ShowUsbLayout();
 
-                        // Check secure erase is running for the selected drive.s
+                        // Check secure erase is running for the selected drive.
                         if (context.DriveInfoList[context.DriveIndex].UsbInfoList.Count > 0 &&
                             context.DriveInfoList[context.DriveIndex].IsUsbProgressRunning)
                         {
@@ -652,7 +652,7 @@ namespace SEP
         /// </summary>
         public void DriveListScanNotice(UIMPW.UIMPW_DeviceAndFeatInfo drivelist)
         {
-            // Discovered new driver need to be updated on the disk list.
+            // Discovered new drives need to be updated on the disk list.
             this.Dispatcher.Invoke(DispatcherPriority.ContextIdle, new Action(() =>
             {
                 SEContext context = this.DataContext as SEContext;
