@@ -63,13 +63,13 @@ namespace CLI
 
         public unsafe void NotifyAllView(eUIM_NOTICE msg, sbyte* msgDetail)
         {
-            string text3;
+            string detail;
             IntPtr intPtr = new IntPtr((void*)msgDetail);
-            text3 = Marshal.PtrToStringAnsi(intPtr);
+            detail = Marshal.PtrToStringAnsi(intPtr);
             UIM_NoticeMessageCallbackDelegate noticeCallback = this.UIM_NoticeMessageCallbackEvent;
             if (noticeCallback != null)
             {
-                noticeCallback((eUIMW_NOTICE)msg, text3);
+                noticeCallback((eUIMW_NOTICE)msg, detail);
             }
         }
 
@@ -155,21 +155,21 @@ namespace CLI
             }
         }
 
-        public delegate void UIM_NotiBlockStartCallbackDelegate(UIMPW.eBUILT_IN_FEAT_ID A_0, [MarshalAs(UnmanagedType.U1)] bool A_1, string A_2);
-        public delegate void UIM_NotiBlockCompCallbackDelegate(UIMPW.eBUILT_IN_FEAT_ID A_0, [MarshalAs(UnmanagedType.U1)] bool A_1, string A_2, UIMPW.eBlockingCompletionType A_3);
-        public delegate void UIM_NoticeMessageCallbackDelegate(eUIMW_NOTICE A_0, string A_1);
+        public delegate void UIM_NotiBlockStartCallbackDelegate(UIMPW.eBUILT_IN_FEAT_ID featId, [MarshalAs(UnmanagedType.U1)] bool silent, string message);
+        public delegate void UIM_NotiBlockCompCallbackDelegate(UIMPW.eBUILT_IN_FEAT_ID featId, [MarshalAs(UnmanagedType.U1)] bool silent, string message, UIMPW.eBlockingCompletionType type);
+        public delegate void UIM_NoticeMessageCallbackDelegate(eUIMW_NOTICE msgType, string msgDetail);
         public delegate void FirstScanCompletedDelegate();
-        public delegate void UpdateBalloonAlarmDelegate(eUIMW_BALLOON_ALARM_TYPE A_0);
+        public delegate void UpdateBalloonAlarmDelegate(eUIMW_BALLOON_ALARM_TYPE alarmType);
         [return: MarshalAs(UnmanagedType.U1)]
         public delegate bool PrepareExitDelegate();
-        public delegate void MagicianUpdateCompletedDelegate([MarshalAs(UnmanagedType.U1)] bool A_0);
-        public delegate void FeatureUpdateCompletedDelegate([MarshalAs(UnmanagedType.U1)] bool A_0, UInt32 A_1);
-        public delegate void FirmwareUpdateCompletedDelegate(eFWU_Err A_0);
+        public delegate void MagicianUpdateCompletedDelegate([MarshalAs(UnmanagedType.U1)] bool isSuccess);
+        public delegate void FeatureUpdateCompletedDelegate([MarshalAs(UnmanagedType.U1)] bool isSuccess, UInt32 featID);
+        public delegate void FirmwareUpdateCompletedDelegate(eFWU_Err result);
         public delegate void GetFeatureUsageCompletedDelegate(int featureUsage);
         public delegate void NotifyNetworkStateDelegate(eUIMW_NETWORK_STATE networkState);
         public delegate void DisplayInitFailErrorDelegate();
-        public unsafe delegate void F2PMessageCallbackDelegate(sbyte* A_0, sbyte* A_1);
-        public delegate void W2AMessageCallbackDelegate(string A_0, string A_1);
+        public unsafe delegate void F2PMessageCallbackDelegate(sbyte* guid, sbyte* message);
+        public delegate void W2AMessageCallbackDelegate(string guid, string message);
         public Dictionary<string, W2AMessageCallbackDelegate> m_dicViewMessageCallback;
 
         public event F2PMessageCallbackDelegate F2PMessageCallbackEvent;
@@ -196,11 +196,11 @@ namespace CLI
 
             if (callback != null)
             {
-                IntPtr p2;
-                p2 = new IntPtr(message);
-                IntPtr p1;
-                p1 = new IntPtr(guid);
-                callback(Marshal.PtrToStringAnsi(p1), Marshal.PtrToStringAnsi(p2));
+                IntPtr messagePtr;
+                messagePtr = new IntPtr(message);
+                IntPtr guidPtr;
+                guidPtr = new IntPtr(guid);
+                callback(Marshal.PtrToStringAnsi(guidPtr), Marshal.PtrToStringAnsi(messagePtr));
             }
 
             return;

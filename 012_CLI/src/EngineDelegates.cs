@@ -6,6 +6,12 @@ using System;
         #region DELEGATES
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        internal unsafe delegate void F2PMessageEventDelegate(sbyte* guid, sbyte* message);
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        internal delegate void FeatureUpdateEventDelegate([MarshalAs(UnmanagedType.U1)] bool isSuccess, UInt32 featID);
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal unsafe delegate void UIMNoticeEventDelegate(eUIM_NOTICE notice, sbyte* message);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
